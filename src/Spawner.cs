@@ -1,0 +1,56 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class Spawner : MonoBehaviour {
+
+    public GameObject soldierPrefab;
+    private int poolCount = 0;
+    private int unitCount = 0;
+    private int unitX = 0;
+    private int unitY = 50;
+    public int spawnAmount = 1000;
+
+    private int poolSize = 3;
+
+    public List<PerformanceTest> soldiers = new List<PerformanceTest>();
+    private Vector3 lastSpawnPos;
+
+    void Start() {
+        spawnSoldiers(spawnAmount);
+    }
+
+    void Update() {
+
+    }
+
+    /// <summary>
+    /// Pool slots go round-robin as 0, 1, 2, 0, and so on, since poolCount wraps when it equals
+    /// poolSize.
+    /// </summary>
+    void spawnSoldiers(int amount) {
+        int unitZ = 0;
+        while (unitCount < amount) {
+            if (poolCount == poolSize) {
+                poolCount = 0;
+            }
+            if (unitX > unitY) {
+                unitZ++;
+                unitY = 50;
+                unitX = 0;
+            }
+            Vector3 spawnPos = new Vector3(unitX, unitZ, 0);
+            unitX++;
+            unitCount++;
+            GameObject _new = (GameObject)Instantiate(soldierPrefab, transform.position, Quaternion.identity);
+            // The scene needs an object named "ActiveUnits". UnitManager reads that object's
+            // children as its unit list.
+            _new.transform.parent = GameObject.Find("ActiveUnits").transform;
+            _new.GetComponent<PerformanceTest>().SetPoolSize(poolCount, poolSize);
+            soldiers.Add(_new.GetComponent<PerformanceTest>());
+            poolCount++;
+        }
+    }
+    void OnGUI() {
+        GUILayout.Label("Units: " + unitCount);
+    }
+}
