@@ -29,6 +29,8 @@ public class LevelManager : MonoBehaviour
             // loop runs.
             GameStats.levelsArrayTest[i] = levels[i];
         }
+
+        SetUpLevels();
     }
 
     void Start()

@@ -67,6 +67,8 @@ public class Lobby : Photon.MonoBehaviour
             else
                 if (PhotonNetwork.connected || PhotonNetwork.connecting)
                 {
+                    // Stops the retry loop, otherwise it would connect again.
+                    StopCoroutine("ConnectToPhoton");
                     PhotonNetwork.Disconnect();
                     MainMenu.instance.ShowMenu(MainMenu.menuStates.MainMenu);
                 }
@@ -241,7 +243,10 @@ public class Lobby : Photon.MonoBehaviour
     /// </summary>
     void CreateNewRoom()
     {
-        CreateNewRoom(ChooseRandomLevel());
+        string levelToPlay = ChooseRandomLevel();
+        // The level whose file was picked becomes the current level, as LevelManager.PlayLevel does.
+        LevelGenerator.instance.currentLevel = System.Array.Find(GameStats.levelsArrayTest, level => level.levelFile != null && level.levelFile.name == levelToPlay);
+        CreateNewRoom(levelToPlay);
     }
 
     //Used to setup networking rooms for different types of game options

@@ -259,7 +259,20 @@ public class MainMenu : Photon.MonoBehaviour
 
     public void DeleteStats()
     {
-        Debug.LogError("Delete stats needs implementation");
+        GameStats.gamesLost = 0;
+        GameStats.gamesWon = 0;
+        GameStats.gamesPlayed = 0;
+
+        GameStats.planetsCaptured = 0;
+        GameStats.planetsDestroyed = 0;
+        GameStats.planetsUpgraded = 0;
+        GameStats.planetsDowngraded = 0;
+
+        GameStats.unitsDestroyed = 0;
+        GameStats.unitsSpawned = 0;
+
+        SaveDataWeb.Save();
+        LoadStats();
     }
 
     public void LeaveLobby()
@@ -391,9 +404,8 @@ public class MainMenu : Photon.MonoBehaviour
         }
         else
         {
-            // Plural wording is chosen from maxPlayers, not from how many players are still
-            // missing.
-            if(PhotonNetwork.room.maxPlayers>2)
+            // Plural wording follows how many players are still missing.
+            if(PhotonNetwork.room.maxPlayers - PhotonNetwork.room.playerCount > 1)
                 lobbyStatus.text = "Waiting for " + (PhotonNetwork.room.maxPlayers - PhotonNetwork.room.playerCount) + " players";
             else
                 lobbyStatus.text = "Waiting for " + (PhotonNetwork.room.maxPlayers - PhotonNetwork.room.playerCount) + " player";

@@ -153,7 +153,7 @@ public class MenuManager : Photon.MonoBehaviour
     {
         AudioManager.instance.FadeOutSource(Camera.main.GetComponent<AudioSource>(), 0, 1);
 
-        Cursor.visible = true;
+        UnityEngine.Cursor.visible = true;
         optionsContainer.SetActive(false);
 
         gameEndScreen.SetActive(true);

@@ -264,7 +264,7 @@ public class NetworkManager : Photon.MonoBehaviour
 		{
 			// Soldiers that received another order after being queued are dropped; i is stepped
 			// back because RemoveAt shifts the later items down.
-			if(soldierWander[i].latestOrder != Soldier.Order.Move)
+			if(soldierWander[i].latestOrder != Soldier.orders.wander)
 			{
 				soldierWander.RemoveAt(i);
 				soldierWanderDests.RemoveAt(i);
@@ -299,7 +299,7 @@ public class NetworkManager : Photon.MonoBehaviour
 			// Only soldiers that are not set to move on their own take the wander destination;
 			// mismatched or non-Vector3 entries are skipped.
 			if(soldr != null && !soldr.allowMove && i < destinations.Length && destinations[i] is Vector3)
-				soldr.SetNewOrder(0, Vector3.zero, (Vector3)destinations[i], true);
+				soldr.SetNewOrder(0, Vector3.zero, (Vector3)destinations[i], true, null);
 		}
 	}
 

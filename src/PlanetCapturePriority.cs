@@ -95,7 +95,8 @@ public class PlanetCapturePriority : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// The second check runs last, so any unoccupied planet ends at 20 and an occupied one at 0.
+	/// A planet of the AI's own colour that it has not yet occupied (one it is capturing) scores 30,
+	/// any other unoccupied planet 20 and an occupied one 0.
 	/// </summary>
 	private int AssignOccupyScore(Planet planetToRate)
 	{
@@ -106,7 +107,7 @@ public class PlanetCapturePriority : MonoBehaviour
 			rating = 30;
 		}
 		
-		if(!planetToRate.occupied)
+		else if(!planetToRate.occupied)
 		{
 			rating = 20;
 		}

@@ -24,7 +24,7 @@ public static class PlayerColors
 	/// Teams 1 blue, 2 orange, 3 green, 4 red. Any other number, including 0, gives neutral.
 	/// highlight selects the stronger variant.
 	/// </summary>
-	public static Color GetColor(int teamNumber, bool highlight)
+	public static Color GetColor(int teamNumber, bool highlight = false)
 	{
 		//	blue get color
 		if(teamNumber == 1)

@@ -17,6 +17,8 @@ public class Spawner : MonoBehaviour {
 
     void Start() {
         spawnSoldiers(spawnAmount);
+        GetComponent<UnitMover>().SetSoldiers(soldiers, poolSize);
+        UnitManager.instance.SetUnitList();
     }
 
     void Update() {

@@ -48,7 +48,7 @@ public static class Utilities {
 	/// With giveFriendly the result is either a bit mask or, when friendlyToBit is false, the raw
 	/// layer index, e.g. layer 9 rather than 512.
 	/// </summary>
-	public static LayerMask GetUnitMask(Teams.TeamColors teamColor, bool giveFriendly, bool friendlyToBit) {
+	public static LayerMask GetUnitMask(Teams.TeamColors teamColor, bool giveFriendly = true, bool friendlyToBit = false) {
 		// Neutral or any other colour leaves -1, which matches every layer.
 		LayerMask mask = -1;
 		LayerMask Blue = 1 << LayerMask.NameToLayer ("Soldier/Blue");
