@@ -23,7 +23,12 @@ static class DefaultScene
         Camera camera = mainCamera.AddComponent<Camera>();
         camera.orthographic = true;
         camera.orthographicSize = 12;
-        mainCamera.AddComponent<AudioSource>().clip = Build.Clip("music-game");
+        // The match music plays on awake, silent until the countdown fades it in.
+        AudioSource music = mainCamera.AddComponent<AudioSource>();
+        music.clip = Build.Clip("music-game");
+        music.loop = true;
+        music.volume = 0f;
+        music.Play();
         RTSCamera rtsCamera = mainCamera.AddComponent<RTSCamera>();
         rtsCamera.GUIMask = 1 << 5;
         mainCamera.AddComponent<PinchZoom>();

@@ -24,7 +24,12 @@ static class Prefabs
             sprite.height = 40;
         });
         LevelSlot = Engine.Prefab("LevelSlot", BuildLevelSlot);
-        ExplosionPiece = Engine.Prefab("ExplosionPiece", go => go.AddComponent<SpriteRenderer>().sprite = Build.Art("explosion"));
+        ExplosionPiece = Engine.Prefab("ExplosionPiece", go =>
+        {
+            go.AddComponent<SpriteRenderer>().sprite = Build.Art("explosion");
+            // A piece starts small and grows to its size (0.2 to 0.7).
+            go.transform.localScale = new Vector3(0.1f, 0.1f, 1f);
+        });
         PerformanceSoldier = Engine.Prefab("PerformanceSoldier", go =>
         {
             go.AddComponent<SpriteRenderer>().sprite = Build.Art("soldier-blue");

@@ -6,9 +6,44 @@ using System.Globalization;
 using System.Text;
 using UnityEngine;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 static class Program
 {
     static int Main(string[] args)
+    {
+        Setup();
+        Engine.LoadScene(args.Length > 0 ? args[0] : "Main menu");
+        if (string.IsNullOrEmpty(Application.loadedLevelName))
+        {
+            return 1;
+        }
+        Engine.RunFrame();
+
+        string line;
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            try
+            {
+                int frame = Time.frameCount;
+                Execute(line);
+                // A frame that loaded a scene is followed by the new scene's first frame (Start, Update), which
+                // Unity runs before it draws the scene.
+                if (Time.frameCount != frame && Time.timeSinceLevelLoad == 0f && !Engine.QuitRequested)
+                {
+                    Engine.RunFrame();
+                }
+            }
+            catch (Exception e)
+            {
+                Report(e);
+            }
+        }
+        return 0;
+    }
+
+    // Unity's part before the first scene: the layer table, the screen, the mouse, the prefabs and the scenes.
+    public static void Setup()
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
@@ -26,27 +61,6 @@ static class Program
         MainMenuScene.Register();
         DefaultScene.Register();
         DevScenes.Register();
-
-        Engine.LoadScene(args.Length > 0 ? args[0] : "Main menu");
-        if (string.IsNullOrEmpty(Application.loadedLevelName))
-        {
-            return 1;
-        }
-        Engine.RunFrame();
-
-        string line;
-        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
-        {
-            try
-            {
-                Execute(line);
-            }
-            catch (Exception e)
-            {
-                Report(e);
-            }
-        }
-        return 0;
     }
 
     // Runs one command line; every command but show and wait is followed by one frame.

@@ -1,0 +1,23 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// For the rule tests that build the few objects they need in this process: a fresh engine with the
+// host's layers, prefabs and scenes, and a PlayerPrefs file of the test's own.
+public abstract class InProcess : IDisposable
+{
+    readonly string prefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+
+    protected InProcess()
+    {
+        Engine.Reset();
+        Program.Setup();
+        PlayerPrefs.FilePath = prefsPath;
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        File.Delete(prefsPath);
+    }
+}
