@@ -39,6 +39,7 @@ public class MatchRuleTests : InProcess
         StartMatch();
         Planet home = Planets().Single(p => p.team.teamColor == Teams.TeamColors.blue);
         Soldier friend = SoldierOf(Teams.TeamColors.blue), enemy = SoldierOf(Teams.TeamColors.yellow);
+        int downgraded = GameStats.planetsDowngraded, destroyed = GameStats.planetsDestroyed;
 
         home.AdjustStatus(1, friend);
         Assert.Equal((1f, 50f), (home.curUpgrade, home.curHealth));
@@ -58,6 +59,7 @@ public class MatchRuleTests : InProcess
         home.curHealth = 1;
         home.AdjustStatus(1, enemy);
         Assert.Equal((Teams.TeamColors.neutral, false), (home.team.teamColor, home.occupied));
+        Assert.Equal((downgraded + 1, destroyed + 1), (GameStats.planetsDowngraded, GameStats.planetsDestroyed));
     }
 
     [Fact]
@@ -68,9 +70,11 @@ public class MatchRuleTests : InProcess
         Soldier friend = SoldierOf(Teams.TeamColors.blue);
         neutral.AdjustStatus(1, friend);
         Assert.Equal((Teams.TeamColors.blue, 1f, false), (neutral.team.teamColor, neutral.curHealth, neutral.occupied));
+        int captured = GameStats.planetsCaptured;
         neutral.curHealth = neutral.maxHealth - 1;
         neutral.AdjustStatus(1, friend);
         Assert.True(neutral.occupied);
+        Assert.Equal(captured + 1, GameStats.planetsCaptured);
     }
 
     [Fact]

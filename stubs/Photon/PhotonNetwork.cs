@@ -16,6 +16,8 @@ public static class PhotonNetwork
     private static PhotonMono mono;
     private static int nextViewId = 1000;
     private static int roomCount;
+    // Online, the lobby join and each room operation is a round trip to the server: one answer a frame, in order.
+    private static readonly System.Collections.Generic.Queue<System.Action> answers = new System.Collections.Generic.Queue<System.Action>();
 
     public static bool isMessageQueueRunning = true;
 
@@ -149,6 +151,7 @@ public static class PhotonNetwork
         }
         bool leftRoom = LeaveServerRoom();
         state = PeerState.PeerCreated;
+        answers.Clear();
         if (leftRoom)
         {
             Engine.BroadcastToAll("OnLeftRoom");
@@ -181,16 +184,19 @@ public static class PhotonNetwork
         {
             return false;
         }
-        roomCount++;
-        RoomOptions options = roomOptions ?? new RoomOptions();
-        Room newRoom = new Room(roomName ?? "Room " + roomCount, options.maxPlayers, options.customRoomProperties);
-        if (!offline)
+        Answer(delegate
         {
-            PhotonServer.rooms.Add(newRoom);
-        }
-        EnterRoom(newRoom);
-        Engine.BroadcastToAll("OnCreatedRoom");
-        Engine.BroadcastToAll("OnJoinedRoom");
+            roomCount++;
+            RoomOptions options = roomOptions ?? new RoomOptions();
+            Room newRoom = new Room(roomName ?? "Room " + roomCount, options.maxPlayers, options.customRoomProperties);
+            if (!offline)
+            {
+                PhotonServer.rooms.Add(newRoom);
+            }
+            EnterRoom(newRoom);
+            Engine.BroadcastToAll("OnCreatedRoom");
+            Engine.BroadcastToAll("OnJoinedRoom");
+        });
         return true;
     }
 
@@ -200,22 +206,25 @@ public static class PhotonNetwork
         {
             return false;
         }
-        Room found = null;
-        if (offline)
+        Answer(delegate
         {
-            found = new Room("Offline room", expectedMaxPlayers, expectedCustomRoomProperties);
-        }
-        else
-        {
-            found = PhotonServer.FindRandomRoom(expectedCustomRoomProperties, expectedMaxPlayers);
-            if (found == null)
+            Room found = null;
+            if (offline)
             {
-                Engine.BroadcastToAll("OnPhotonRandomJoinFailed");
-                return true;
+                found = new Room("Offline room", expectedMaxPlayers, expectedCustomRoomProperties);
             }
-        }
-        EnterRoom(found);
-        Engine.BroadcastToAll("OnJoinedRoom");
+            else
+            {
+                found = PhotonServer.FindRandomRoom(expectedCustomRoomProperties, expectedMaxPlayers);
+                if (found == null)
+                {
+                    Engine.BroadcastToAll("OnPhotonRandomJoinFailed");
+                    return;
+                }
+            }
+            EnterRoom(found);
+            Engine.BroadcastToAll("OnJoinedRoom");
+        });
         return true;
     }
 
@@ -245,9 +254,14 @@ public static class PhotonNetwork
         return go;
     }
 
-    // Called by PhotonMono once a frame: finishes a pending connection.
+    // Called by PhotonMono once a frame: gives the next answer of the server, or finishes a pending connection.
     internal static void Tick()
     {
+        if (answers.Count > 0)
+        {
+            answers.Dequeue()();
+            return;
+        }
         if (state != PeerState.Connecting || --connectFramesLeft > 0)
         {
             return;
@@ -260,10 +274,26 @@ public static class PhotonNetwork
         }
         state = PeerState.ConnectedToMaster;
         Engine.BroadcastToAll("OnConnectedToPhoton");
-        if (state == PeerState.ConnectedToMaster)
+        answers.Enqueue(delegate
         {
-            state = PeerState.JoinedLobby;
-            Engine.BroadcastToAll("OnJoinedLobby");
+            if (state == PeerState.ConnectedToMaster)
+            {
+                state = PeerState.JoinedLobby;
+                Engine.BroadcastToAll("OnJoinedLobby");
+            }
+        });
+    }
+
+    // Offline a room operation is answered at once; online the answer comes with a later frame.
+    private static void Answer(System.Action answer)
+    {
+        if (offline)
+        {
+            answer();
+        }
+        else
+        {
+            answers.Enqueue(answer);
         }
     }
 
