@@ -28,7 +28,6 @@ public class UIImageButton : MonoBehaviour
 
 public class UIToggle : MonoBehaviour
 {
-    public bool value;
 }
 
 public class UIEventTrigger : MonoBehaviour

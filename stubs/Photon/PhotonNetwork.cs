@@ -94,30 +94,6 @@ public static class PhotonNetwork
         get { return offline || (currentRoom != null && currentRoom.masterId == localPlayer.ID); }
     }
 
-    internal static PhotonPlayer masterClient
-    {
-        get { return offline ? localPlayer : FindPlayer(currentRoom == null ? -1 : currentRoom.masterId); }
-    }
-
-    internal static PhotonPlayer FindPlayer(int id)
-    {
-        if (id == localPlayer.ID)
-        {
-            return localPlayer;
-        }
-        if (currentRoom != null)
-        {
-            foreach (PhotonPlayer p in currentRoom.players)
-            {
-                if (p.ID == id)
-                {
-                    return p;
-                }
-            }
-        }
-        return null;
-    }
-
     public static bool ConnectUsingSettings(string gameVersion)
     {
         if (state != PeerState.PeerCreated)

@@ -64,7 +64,6 @@ public class RoomOptions
 
 public class TypedLobby
 {
-    public string name;
 }
 
 public enum PeerState
@@ -89,11 +88,6 @@ public class PhotonStream
     }
 
     public bool isWriting { get; private set; }
-
-    public bool isReading
-    {
-        get { return !isWriting; }
-    }
 
     public void SendNext(object obj)
     {

@@ -10,7 +10,6 @@ using UnityEngine;
 public enum PhotonTargets
 {
     All,
-    Others,
     MasterClient,
     AllBuffered,
     OthersBuffered,
@@ -59,11 +58,6 @@ public class PhotonView : UnityEngine.MonoBehaviour
                 views[id] = this;
             }
         }
-    }
-
-    public PhotonPlayer owner
-    {
-        get { return ownerId == 0 ? PhotonNetwork.masterClient : PhotonNetwork.FindPlayer(ownerId); }
     }
 
     public bool isMine

@@ -14,15 +14,6 @@ namespace Soomla.Store
         {
             OnSoomlaStoreInitialized?.Invoke();
         }
-
-        /// <summary>
-        /// For tests only: plays the market's purchase notice to the subscribers. The store itself
-        /// never calls this, since no purchase completes here.
-        /// </summary>
-        public static void RaiseMarketPurchase(PurchasableVirtualItem item, string payload, Dictionary<string, string> extra)
-        {
-            OnMarketPurchase?.Invoke(item, payload, extra);
-        }
     }
 
     public static class StoreInfo

@@ -4,11 +4,7 @@ namespace Soomla.Store
 {
     public interface IStoreAssets
     {
-        int GetVersion();
-        VirtualCurrency[] GetCurrencies();
         VirtualGood[] GetGoods();
-        VirtualCurrencyPack[] GetCurrencyPacks();
-        VirtualCategory[] GetCategories();
     }
 
     // Bought with real money at this market product id and price.

@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         internal static double timeValue;
         internal static double unscaledValue;
-        internal static double fixedValue;
         internal static double levelLoadTime;
 
         public static float deltaTime { get; internal set; }
@@ -20,10 +19,7 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
-        public static float time => (float)timeValue;
-        public static float unscaledTime => (float)unscaledValue;
         public static float realtimeSinceStartup => (float)unscaledValue;
-        public static float fixedTime => (float)fixedValue;
         public static float timeSinceLevelLoad => (float)(timeValue - levelLoadTime);
 
         // True once scaled time has reached t (a small tolerance absorbs float sums).
@@ -31,7 +27,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            timeValue = unscaledValue = fixedValue = levelLoadTime = 0.0;
+            timeValue = unscaledValue = levelLoadTime = 0.0;
             deltaTime = unscaledDeltaTime = 0f;
             frameCount = 0;
             fixedDeltaTime = 0.02f;
@@ -53,7 +49,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message ?? "Null");
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + (message ?? "Null"));
         public static void LogError(object message) => Console.WriteLine("Error: " + (message ?? "Null"));
 
         // As Unity's console shows it: type, message, stack trace.
@@ -155,12 +150,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f)
         {
             return float.TryParse(GetString(key, null), NumberStyles.Float, CultureInfo.InvariantCulture, out float result) ? result : defaultValue;
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
         }
     }
 

@@ -41,8 +41,6 @@ namespace UnityEngine
             return name == "Default" ? 0 : -1;
         }
 
-        internal static string LayerName(int index) => layers.TryGetValue(index, out string name) ? name : "";
-
         // Builds a tree in asset mode: no Awake or Update inside it, not found by Find, kept across scene loads.
         public static GameObject Prefab(string name, Action<GameObject> build)
         {
@@ -69,8 +67,6 @@ namespace UnityEngine
         }
 
         internal static int SceneIndex(string name) => scenes.FindIndex(s => string.Equals(s.Key, name, StringComparison.OrdinalIgnoreCase));
-
-        internal static string SceneName(int index) => index >= 0 && index < scenes.Count ? scenes[index].Key : null;
 
         // Application.LoadLevel: loads at the end of the frame.
         internal static void RequestLevel(string name)
@@ -147,7 +143,6 @@ namespace UnityEngine
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
-                Time.fixedValue += Time.fixedDeltaTime;
                 RunPhase(Phase.FixedUpdate);
                 Physics2D.Step(Time.fixedDeltaTime);
             }

@@ -77,12 +77,9 @@ namespace UnityEngine
             {
                 foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 {
-                    foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (req.m_Type0 != null && go.GetComponent(req.m_Type0) == null)
                     {
-                        if (needed != null && go.GetComponent(needed) == null)
-                        {
-                            AddComponent(go, needed, true);
-                        }
+                        AddComponent(go, req.m_Type0, true);
                     }
                 }
             }

@@ -18,14 +18,11 @@ namespace UnityEngine
             set { objectName = value; }
         }
 
-        public int GetInstanceID() => instanceId;
-
         // Unity's equality: a destroyed object equals null.
         static bool IsNull(Object o) => (object)o == null || o.destroyed;
 
         public static bool operator ==(Object a, Object b) => IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
 
         public override bool Equals(object other) => other == null ? destroyed : ReferenceEquals(this, other);
         public override int GetHashCode() => instanceId;
@@ -104,11 +101,6 @@ namespace UnityEngine
         string tagName = "Untagged";
         readonly Transform ownTransform;
 
-        public GameObject()
-            : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -120,7 +112,6 @@ namespace UnityEngine
         }
 
         public Transform transform => ownTransform;
-        public GameObject gameObject => this;
 
         public string tag
         {
@@ -179,12 +170,6 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => components.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
 
-        public T GetComponentInChildren<T>()
-        {
-            T[] all = GetComponentsInChildren<T>();
-            return all.Length > 0 ? all[0] : default(T);
-        }
-
         // This object and its children, depth first; inactive objects are skipped unless asked for.
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -219,13 +204,7 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType) => Engine.AddComponent(this, componentType, true);
 
-        public void SendMessage(string methodName) => Engine.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver);
-
-        public void SendMessage(string methodName, object value) => Engine.SendMessage(this, methodName, new[] { value }, SendMessageOptions.RequireReceiver);
-
         public void SendMessage(string methodName, SendMessageOptions options) => Engine.SendMessage(this, methodName, null, options);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.SendMessage(this, methodName, new[] { value }, options);
 
         // An active scene object by name, or by a path "parent/child".
         public static GameObject Find(string name)

@@ -13,18 +13,6 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public Texture(string name)
-        {
-            this.name = name;
-        }
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D(string name)
-            : base(name)
-        {
-        }
     }
 
     public class TextAsset : Object
@@ -76,16 +64,8 @@ namespace UnityEngine
 
         public int renderQueue { get; set; } = 2000;
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
         public void SetFloat(string propertyName, float value) => floats[propertyName] = value;
-        public float GetFloat(string propertyName) => floats.TryGetValue(propertyName, out float value) ? value : 0f;
         public void SetColor(string propertyName, Color value) => colors[propertyName] = value;
-        public Color GetColor(string propertyName) => colors.TryGetValue(propertyName, out Color value) ? value : Color.white;
 
         internal override Object CloneAsset() => new Material(this) { name = name + "(Clone)" };
     }
@@ -205,10 +185,6 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        public AnimationClip(string name)
-        {
-            this.name = name;
-        }
     }
 
     // Clips are known by name only; each plays for 1 s of game time, then the next queued one starts.
@@ -221,15 +197,6 @@ namespace UnityEngine
         double currentStart;
 
         public AnimationClip clip { get; set; }
-
-        public bool isPlaying
-        {
-            get
-            {
-                Advance();
-                return current != null;
-            }
-        }
 
         public bool IsPlaying(string name)
         {
