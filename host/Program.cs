@@ -64,7 +64,7 @@ static class Program
     }
 
     // Runs one command line; every command but show and wait is followed by one frame.
-    static void Execute(string line)
+    internal static void Execute(string line)
     {
         string text = line.Trim();
         if (text.Length == 0)

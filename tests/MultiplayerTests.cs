@@ -129,7 +129,7 @@ public class MultiplayerTests
             {
                 foreach (string line in (Lobby2 + "click colorPicker; click Green; join Bob; click btn_start_game; wait 1").Split("; "))
                 {
-                    typeof(Program).GetMethod("Execute", hidden).Invoke(null, new object[] { line });
+                    Program.Execute(line);
                 }
                 Assert.Equal("Default", Application.loadedLevelName);
                 // Level2: file team 1 is slot 1 (Ada, green), file team 2 is slot 2 (Bob, blue), two neutral.
