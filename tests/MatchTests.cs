@@ -87,6 +87,15 @@ public class MatchTests
     }
 
     [Fact]
+    public void WinningAQuickGameReachesTheVictoryScreen()
+    {
+        using HostRun host = new HostRun();
+        string output = host.Run(QuickGame + "wait 21; " + Drag(-4, -1, 4, 1) + "wait 20; " + Drag(-4, -1, 4, 1) + "wait 20; show");
+        Assert.Contains("GameEnd/Victory: sprite victory", output);
+        Assert.Contains("GoogleAnalytics: screen Level2", output);
+    }
+
+    [Fact]
     public void APassivePlayerIsDefeatedByTheAI()
     {
         using HostRun host = new HostRun();
