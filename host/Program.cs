@@ -237,10 +237,6 @@ static class Program
             }
             target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         }
-        catch (Exception e)
-        {
-            Report(e);
-        }
         finally
         {
             UIEventTrigger.current = null;
@@ -257,15 +253,8 @@ static class Program
             Console.WriteLine("not found: " + name);
             return;
         }
-        try
-        {
-            input.value = text;
-            input.Submit();
-        }
-        catch (Exception e)
-        {
-            Report(e);
-        }
+        input.value = text;
+        input.Submit();
     }
 
     static void Slide(string name, float value)
@@ -277,14 +266,7 @@ static class Program
             Console.WriteLine("not found: " + name);
             return;
         }
-        try
-        {
-            slider.value = value;
-        }
-        catch (Exception e)
-        {
-            Report(e);
-        }
+        slider.value = value;
     }
 
     // An exception from game code that the host called directly is logged, as Unity logs it, and play goes on.

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // For the rule tests that build the few objects they need in this process: a fresh engine with the
@@ -13,6 +14,10 @@ public abstract class InProcess : IDisposable
         Engine.Reset();
         Program.Setup();
         PlayerPrefs.FilePath = prefsPath;
+        // The fresh engine holds none of the objects that the game keeps across scenes, so it may make them again.
+        BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
+        typeof(LevelGenerator).GetField("created", hidden).SetValue(null, false);
+        typeof(DisconnectChecker).GetField("disconnectCheckerCreated", hidden).SetValue(null, false);
     }
 
     public void Dispose()

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // The main menu's jobs, played through the host; the paid no-ads case in-process.
-public class MainMenuTests : InProcess
+public class MainMenuTests
 {
     // Plays level 1 briefly and comes back to the main menu, so that the stats are not all 0.
     const string PlayBriefly = "click btn_singleplayer; click 0; wait 9; click btn_options; click btn_main_menu; click btn_back";
@@ -90,25 +90,6 @@ public class MainMenuTests : InProcess
     }
 
     [Fact]
-    public void PaidNoAdsHidesTheButtonWhenTheMainMenuLoads()
-    {
-        StoreInventory.GiveItem(ClashStoreAssets.NO_ADS_LIFETIME_PRODUCT_ID, 1);
-        try
-        {
-            Engine.LoadScene("Main menu");
-            Engine.RunFrame();
-            Engine.RunFrame();
-            Assert.Same(ClashStoreAssets.NO_ADS_LTVG, StoreInfo.Goods[0]);
-            Assert.False(MainMenu.instance.btnNoAdds.activeSelf);
-        }
-        finally
-        {
-            StoreInventory.GiveItem(ClashStoreAssets.NO_ADS_LIFETIME_PRODUCT_ID, -1);
-            StoreMenu.hasBoughtNoAds = 0;
-        }
-    }
-
-    [Fact]
     public void MainMenuStartsTheAnalyticsSession()
     {
         using HostRun host = new HostRun();
@@ -122,5 +103,27 @@ public class MainMenuTests : InProcess
         string output = host.Run("type name_input Ada; click btn_google_play; click btn_quit; show");
         Assert.Contains("ExternalEval: window.open('http://play.google.com/store/apps/details?id=", output);
         Assert.DoesNotContain("scene ", output);
+    }
+
+    public class Paid : InProcess
+    {
+        [Fact]
+        public void PaidNoAdsHidesTheButtonWhenTheMainMenuLoads()
+        {
+            StoreInventory.GiveItem(ClashStoreAssets.NO_ADS_LIFETIME_PRODUCT_ID, 1);
+            try
+            {
+                Engine.LoadScene("Main menu");
+                Engine.RunFrame();
+                Engine.RunFrame();
+                Assert.Same(ClashStoreAssets.NO_ADS_LTVG, StoreInfo.Goods[0]);
+                Assert.False(MainMenu.instance.btnNoAdds.activeSelf);
+            }
+            finally
+            {
+                StoreInventory.GiveItem(ClashStoreAssets.NO_ADS_LIFETIME_PRODUCT_ID, -1);
+                StoreMenu.hasBoughtNoAds = 0;
+            }
+        }
     }
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,7 +8,6 @@ public class MatchRuleTests : InProcess
     // An offline match on Level2 as the level select starts it, run in this process until it has begun.
     static void StartMatch()
     {
-        typeof(LevelGenerator).GetField("created", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         for (int i = 0; i < GameStats.levelsArrayTest.Length; i++)
         {
             GameStats.levelsArrayTest[i] = new Level { saveData = new LevelSaveData() };

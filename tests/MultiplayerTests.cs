@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -118,11 +117,8 @@ public class MultiplayerTests
         [Fact]
         public void TheMasterBuildsTheLevelWithTheSlotTeamsAndGetsItsOwnColour()
         {
-            BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
             PhotonServer.Online = true;
             PhotonNetwork.Disconnect();
-            typeof(LevelGenerator).GetField("created", hidden).SetValue(null, false);
-            typeof(DisconnectChecker).GetField("disconnectCheckerCreated", hidden).SetValue(null, false);
             Engine.LoadScene("Main menu");
             Engine.RunFrame();
             try
