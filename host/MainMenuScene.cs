@@ -89,6 +89,7 @@ static class MainMenuScene
         menu.optionsContainer = optionsContainer;
         menu.playerName = Build.Node("options_name", optionsContainer).AddComponent<UIInput>();
         menu.musicVolume = Build.Node("options_volume", optionsContainer).AddComponent<UISlider>();
+        menu.musicVolume.onChange.Add(new EventDelegate(audioManagerObject.GetComponent<AudioManager>(), "SetVolume"));
         Build.Button("btn_save_options", optionsContainer, menu, "SaveOptions");
         Build.Button("btn_back", optionsContainer, menu, "LeaveLobby");
 

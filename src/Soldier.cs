@@ -127,6 +127,7 @@ public class Soldier : Photon.MonoBehaviour {
     /// finding it. It returns to the pool 0.5 s later, after the explosion animation.
     /// </summary>
     public void Die() {
+        GameStats.unitsDestroyed++;
         gfx.enabled = false;
         GetComponent<Collider2D>().enabled = false;
         Invoke("DieForReal", 0.5f);

@@ -58,6 +58,15 @@ public class MainMenuTests
     }
 
     [Fact]
+    public void TheOptionsVolumeSetsTheVolumeAtOnceSoALevelStartedAfterSavingPlaysAtIt()
+    {
+        using HostRun host = new HostRun();
+        string level = HostRun.Screen(host.Run("type name_input Ada; click btn_options; slide options_volume 0.3; "
+            + "click btn_save_options; click btn_singleplayer; click 0; show"), 1);
+        Assert.Contains("audio: volume 0.30", level);
+    }
+
+    [Fact]
     public void OptionsLeftByBackKeepTheSavedName()
     {
         using HostRun host = new HostRun();

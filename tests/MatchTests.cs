@@ -58,6 +58,16 @@ public class MatchTests
     }
 
     [Fact]
+    public void DestroyedSoldiersCountOnTheMainMenuAndAfterARestart()
+    {
+        using HostRun host = new HostRun();
+        string menu = HostRun.Screen(host.Run(QuickGame + "wait 20; " + Drag(-4, -1, 3, 1) + "wait 10; "
+            + "click btn_options; click btn_main_menu; click btn_back; show"), 1);
+        Assert.Matches("menu/units_destroyed: label \"[1-9][0-9]*\"", menu);
+        Assert.Contains(menu.Split('\n').First(line => line.Contains("units_destroyed")), host.Run("show"));
+    }
+
+    [Fact]
     public void TheAICapturesANeutralPlanetWhenLeftAlone()
     {
         using HostRun host = new HostRun();
