@@ -130,7 +130,7 @@ namespace UnityEngine
         }
 
         // The serializer before the first Awake: null [Serializable] class fields get an instance and null
-        // lists an empty list, recursively (also in the elements of lists and arrays).
+        // lists and arrays an empty one, recursively (also in the elements of lists and arrays).
         internal static void FillSerializedFields(object target, int depth = 0)
         {
             foreach (FieldInfo f in SerializedFields(target.GetType()))
@@ -142,9 +142,9 @@ namespace UnityEngine
                     continue;
                 }
                 object value = f.GetValue(target);
-                if (value == null && !type.IsArray)
+                if (value == null)
                 {
-                    value = Activator.CreateInstance(type, true);
+                    value = type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type, true);
                     f.SetValue(target, value);
                 }
                 if (value != null && !collection)
