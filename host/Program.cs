@@ -12,6 +12,11 @@ static class Program
 {
     static int Main(string[] args)
     {
+        // The Photon server stand-in runs as its own process, started by this program.
+        if (args.Length > 0 && args[0] == "PhotonServer")
+        {
+            return PhotonServer.Run();
+        }
         Setup();
         Engine.LoadScene(args.Length > 0 ? args[0] : "Main menu");
         if (string.IsNullOrEmpty(Application.loadedLevelName))
@@ -171,30 +176,6 @@ static class Program
                     break;
                 }
                 Engine.SetApplicationPaused(command == "pause");
-                Engine.RunFrame();
-                return;
-            case "join":
-            case "leave":
-                if (words.Length == 0)
-                {
-                    break;
-                }
-                if (command == "join")
-                {
-                    PhotonServer.Join(rest);
-                }
-                else
-                {
-                    PhotonServer.Leave(rest);
-                }
-                Engine.RunFrame();
-                return;
-            case "server":
-                if (words.Length != 1 || (words[0] != "on" && words[0] != "off"))
-                {
-                    break;
-                }
-                PhotonServer.Online = words[0] == "on";
                 Engine.RunFrame();
                 return;
         }

@@ -13,20 +13,7 @@ public sealed class HostRun : IDisposable
 
     public string Run(string script, string scene = null)
     {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet")
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            RedirectStandardError = true,
-            WorkingDirectory = AppContext.BaseDirectory,
-        };
-        start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "host.dll"));
-        if (scene != null)
-        {
-            start.ArgumentList.Add(scene);
-        }
-        start.Environment["PLAYERPREFS_PATH"] = PrefsPath;
-        using Process process = Process.Start(start);
+        using Process process = Process.Start(Start(PrefsPath, scene));
         var error = process.StandardError.ReadToEndAsync();
         var output = process.StandardOutput.ReadToEndAsync();
         process.StandardInput.Write(script.Replace("; ", "\n") + "\n");
@@ -35,6 +22,25 @@ public sealed class HostRun : IDisposable
         string text = output.Result + error.Result;
         Assert.DoesNotContain("Exception", text);
         return text;
+    }
+
+    // The built host with that argument (a scene, or PhotonServer) and PlayerPrefs file, its input and output ours.
+    public static ProcessStartInfo Start(string prefsPath, string argument)
+    {
+        ProcessStartInfo start = new ProcessStartInfo("dotnet")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            WorkingDirectory = AppContext.BaseDirectory,
+        };
+        start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "host.dll"));
+        if (argument != null)
+        {
+            start.ArgumentList.Add(argument);
+        }
+        start.Environment["PLAYERPREFS_PATH"] = prefsPath;
+        return start;
     }
 
     // The part of the output that the n-th `show` (counting from 1) printed.

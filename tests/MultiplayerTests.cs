@@ -1,141 +1,206 @@
-using System.Linq;
-using UnityEngine;
+using System.Text.RegularExpressions;
 using Xunit;
 
-// Multiplayer through the host; `join`, `leave` and `server` play the other players and the network.
-public class MultiplayerTests
+// Online play: the server stand-in and one host per player (Ada, Bob, …), each its own process.
+public class MultiplayerTests : System.IDisposable
 {
-    const string Lobby2 = "type name_input Ada; click btn_multiplayer; click btn_1P_mp; wait 0.5; ";
     const string Menu = "menu/btn_multiplayer: button enabled";
     const string Status = "lobby/lobby_status: label \"";
+    const string Victory = "GameEnd/Victory: sprite victory";
+    const string Defeat = "GameEnd/Defeat: sprite defeat";
+    const string Disconnected = "disconnected/disconnect_message";
 
-    [Fact]
-    public void ConnectingThenLookingForGameThenATwoPlayerLobbyWithThePlayerInSlotOne()
+    readonly OnlineRun run = new OnlineRun();
+    OnlineProcess server;
+
+    public void Dispose()
     {
-        using HostRun host = new HostRun();
-        string output = host.Run("type name_input Ada; click btn_multiplayer; show; click btn_1P_mp; show; wait 0.07; show; wait 0.4; show");
-        Assert.Contains("mp_options/btn_3P_mp: button enabled", HostRun.Screen(output, 1));
-        Assert.Contains("connect/connect_info: label \"Connecting\"", HostRun.Screen(output, 2));
-        Assert.Contains("connect/connect_info: label \"Looking for game\"", HostRun.Screen(output, 3));
-        string lobby = HostRun.Screen(output, 4);
-        Assert.Contains(Status + "Waiting for 1 player\"", lobby);
-        Assert.Contains("lobby/slot1/playerName: label \"Ada\"", lobby);
-        Assert.Contains("lobby/slot1/colorPicker: sprite color-blue-highlight", lobby);
-        Assert.Contains("lobby/slot2/playerName: label \"empty slot\"", lobby);
-        Assert.Contains("lobby/btn_start_game: button disabled", lobby);
+        run.Dispose();
+    }
+
+    OnlineProcess Lobby(string name, string sizeButton = "btn_1P_mp")
+    {
+        OnlineProcess host = run.Host();
+        host.Send("type name_input " + name + "; click btn_multiplayer; click " + sizeButton);
+        host.WaitFor(Status);
+        return host;
+    }
+
+    // A full 2-player room: Ada, the master, blue in slot 1; Bob green in slot 2.
+    (OnlineProcess, OnlineProcess) Room()
+    {
+        server = run.Server();
+        OnlineProcess ada = Lobby("Ada");
+        OnlineProcess bob = Lobby("Bob");
+        ada.WaitFor("lobby/slot2/playerName: label \"Bob\"");
+        bob.WaitFor("lobby/slot2/playerName: label \"Bob\"");
+        bob.Send("click slot2/colorPicker; click Green");
+        ada.WaitFor("lobby/slot2/colorPicker: sprite color-green-highlight");
+        return (ada, bob);
+    }
+
+    // The level loads on both and the countdown runs out on both.
+    (OnlineProcess, OnlineProcess) Match()
+    {
+        (OnlineProcess ada, OnlineProcess bob) = Room();
+        ada.Send("click btn_start_game");
+        OnlineRun.Together(bob, ada, 30, 0.1f, "Charging FTL");
+        OnlineRun.Together(ada, bob, 7);
+        return (ada, bob);
+    }
+
+    // Holds the button over the soldiers at the one point, and lets go over the other.
+    static void Drag(OnlineProcess host, float fromX, float fromY, float toX, float toY)
+    {
+        host.Send($"point {fromX} {fromY}; press; wait 1; point {toX} {toY}; wait 0.3; release");
+    }
+
+    static int Count(string pattern, string screen)
+    {
+        Match match = Regex.Match(screen, pattern);
+        return match.Success ? int.Parse(match.Groups[1].Value) : 0;
     }
 
     [Fact]
-    public void RoomSizeFollowsTheButtonAndTheStatusCountsTheMissingPlayersInTheRightNumber()
+    public void WithNoServerConnectingFailsAndAClickWhileConnectingReturnsToTheMenuForGood()
     {
-        using HostRun host = new HostRun();
-        string output = host.Run("type name_input Ada; click btn_multiplayer; click btn_2P_mp; wait 0.5; show; join Bob; show; "
-            + "click btn_back; click btn_multiplayer; click btn_3P_mp; wait 0.5; show");
-        string three = HostRun.Screen(output, 1);
-        Assert.Contains(Status + "Waiting for 2 players\"", three);
-        Assert.Contains("lobby/slot3/playerName: label \"empty slot\"", three);
-        Assert.Contains(Status + "Waiting for 1 player\"", HostRun.Screen(output, 2));
-        string four = HostRun.Screen(output, 3);
-        Assert.Contains(Status + "Waiting for 3 players\"", four);
-        Assert.Contains("lobby/slot4/playerName: label \"empty slot\"", four);
+        OnlineProcess ada = run.Host();
+        ada.Send("type name_input Ada; click btn_multiplayer; click btn_1P_mp");
+        Assert.Contains("connect/connect_info: label \"Connecting\"", ada.Show());
+        ada.WaitFor("connect/connect_info: label \"Failed to connect\"");
+        ada.Send("press; release");
+        Assert.Contains(Menu, ada.Show());
+        run.Server();
+        ada.Send("click btn_multiplayer; click btn_1P_mp; press; release");
+        string later = ada.Step(2);
+        Assert.Contains(Menu, later);
+        Assert.DoesNotContain("lobby/", later);
     }
 
     [Fact]
-    public void NoServerFailsToConnectAndAClickWhileFailedOrConnectingReturnsToTheMenuForGood()
+    public void TheFirstPlayerCreatesARoomTheNextJoinsItAndAnotherSizeGetsARoomOfItsOwn()
     {
-        using HostRun host = new HostRun();
-        string output = host.Run("type name_input Ada; server off; click btn_multiplayer; click btn_1P_mp; wait 0.5; show; press; release; show; "
-            + "server on; click btn_multiplayer; click btn_1P_mp; press; release; wait 2; show");
-        Assert.Contains("connect/connect_info: label \"Failed to connect\"", HostRun.Screen(output, 1));
-        Assert.Contains(Menu, HostRun.Screen(output, 2));
-        // The retry loop stopped: no connection, no lobby afterwards.
-        string cancelled = HostRun.Screen(output, 3);
-        Assert.Contains(Menu, cancelled);
-        Assert.DoesNotContain("lobby", cancelled);
+        run.Server();
+        OnlineProcess ada = Lobby("Ada");
+        string alone = ada.Show();
+        Assert.Contains(Status + "Waiting for 1 player\"", alone);
+        Assert.Contains("lobby/slot1/playerName: label \"Ada\"", alone);
+        Assert.Contains("lobby/slot1/colorPicker: sprite color-blue-highlight", alone);
+        Assert.Contains("lobby/btn_start_game: button disabled", alone);
+
+        OnlineProcess bob = Lobby("Bob");
+        OnlineProcess cid = Lobby("Cid", "btn_2P_mp");
+        Assert.Contains(Status + "Waiting for 2 players\"", cid.Show());
+        string master = ada.WaitFor("lobby/slot2/playerName: label \"Bob\"");
+        Assert.Contains("lobby/slot2/colorPicker: sprite color-yellow-highlight", master);
+        Assert.Contains("lobby/btn_start_game: button enabled", master);
+        string joined = bob.WaitFor("lobby/slot2/playerName: label \"Bob\"");
+        Assert.Contains("lobby/slot1/playerName: label \"Ada\"", joined);
+        Assert.Contains("lobby/slot1/colorPicker: sprite color-blue-highlight", joined);
+        Assert.Contains("lobby/slot2/colorPicker: sprite color-yellow-highlight", joined);
+        Assert.Contains(Status + "Waiting for host to start\"", joined);
+        Assert.Contains("lobby/btn_start_game: button disabled", joined);
     }
 
     [Fact]
-    public void JoinFillsSlotTwoAndEnablesStartLeaveEmptiesItAndThePlayerPicksAColour()
+    public void AColourPickedByTheJoinerShowsOnTheMasterAndAColourHeldThereIsRefused()
     {
-        using HostRun host = new HostRun();
-        string output = host.Run(Lobby2 + "join Bob; show; leave Bob; show; click colorPicker; click Green; show");
-        string full = HostRun.Screen(output, 1);
-        Assert.Contains("lobby/slot2/playerName: label \"Bob\"", full);
-        Assert.Contains(Status + "Waiting for host to start\"", full);
-        Assert.Contains("lobby/btn_start_game: button enabled", full);
-        string left = HostRun.Screen(output, 2);
-        Assert.Contains("lobby/slot2/playerName: label \"empty slot\"", left);
+        (OnlineProcess ada, OnlineProcess bob) = Room();
+        bob.Send("click slot2/colorPicker; click Blue");
+        Assert.Contains("lobby/slot2/colorPicker: sprite color-green-highlight", bob.Show());
+        Assert.Contains("lobby/slot2/colorPicker: sprite color-green-highlight", ada.Step(0.5f));
+    }
+
+    [Fact]
+    public void BackOrTheEndOfItsInputTakesAPlayerOutOfTheRoom()
+    {
+        (OnlineProcess ada, OnlineProcess bob) = Room();
+        bob.Send("click btn_back");
+        Assert.Contains(Menu, bob.Show());
+        string left = ada.WaitFor("lobby/slot2/playerName: label \"empty slot\"");
+        Assert.Contains(Status + "Waiting for 1 player\"", left);
         Assert.Contains("lobby/btn_start_game: button disabled", left);
-        Assert.Contains("lobby/slot1/colorPicker: sprite color-green-highlight", HostRun.Screen(output, 3));
+
+        OnlineProcess cid = Lobby("Cid");
+        ada.WaitFor("lobby/slot2/playerName: label \"Cid\"");
+        cid.End();
+        ada.WaitFor("lobby/slot2/playerName: label \"empty slot\"");
     }
 
     [Fact]
-    public void AColourHeldByAnotherPlayerIsRefusedAndTheJoinerGetsAFreeOne()
+    public void StartLoadsTheSameLevelOnBothAndTheCountdownWaitsForBoth()
     {
-        using HostRun host = new HostRun();
-        string output = host.Run(Lobby2 + "click slot1/colorPicker; click Yellow; join Bob; click slot1/colorPicker; click Blue; show");
-        string lobby = HostRun.Screen(output, 1);
-        Assert.Contains("lobby/slot1/colorPicker: sprite color-yellow-highlight", lobby);
-        Assert.Contains("lobby/slot2/colorPicker: sprite color-blue-highlight", lobby);
+        (OnlineProcess ada, OnlineProcess bob) = Room();
+        ada.Send("click btn_start_game");
+        string waiting = ada.Step(2);
+        Assert.StartsWith("scene Default", waiting);
+        Assert.Contains("Loading/LoadingLabel: label \"Loading\"", waiting);
+        OnlineRun.Together(bob, ada, 30, 0.1f, "Charging FTL");
+        Assert.Contains("Charging FTL", ada.Step(0.1f));
+        OnlineRun.Together(ada, bob, 7);
+        string planets = "planet-blue 1, planet-green 1, planet-neutral 2";
+        string adaScreen = ada.Show(), bobScreen = bob.Show();
+        Assert.Contains(planets, adaScreen);
+        Assert.Contains(planets, bobScreen);
+        int adaUnits = Count("Units: (\\d+)/100", adaScreen);
+        Assert.Equal(Count("soldier-blue (\\d+)", adaScreen), adaUnits);
+        Assert.True(Count("soldier-blue (\\d+)", bobScreen) > 0);
+        Assert.InRange(Count("Units: (\\d+)/100", bobScreen), 10, adaUnits - 1);
     }
 
     [Fact]
-    public void StartLoadsTheLevelAndWaitsForTheOtherClients()
+    public void OrdersCrossBetweenHostsSoldiersCaptureOnBothAndFightOnBoth()
     {
-        using HostRun host = new HostRun();
-        string level = HostRun.Screen(host.Run(Lobby2 + "join Bob; click btn_start_game; wait 3; show"), 1);
-        Assert.StartsWith("Default", level);
-        Assert.Contains("Loading/LoadingLabel: label \"Loading\"", level);
-        Assert.Contains("planet-neutral 4", level);
-    }
-
-    [Fact]
-    public void BackInTheLobbyDisconnectsAndShowsTheMenu()
-    {
-        using HostRun host = new HostRun();
-        string output = host.Run(Lobby2 + "join Bob; click btn_back; show; click btn_multiplayer; click btn_1P_mp; wait 0.5; show");
-        Assert.Contains(Menu, HostRun.Screen(output, 1));
-        // Bob's room went with the connection: a new one is made.
-        Assert.Contains(Status + "Waiting for 1 player\"", HostRun.Screen(output, 2));
-    }
-
-    [Fact]
-    public void PausedOverTenSecondsOrServerLostInAnOnlineLevelShowsTheDisconnectScreen()
-    {
-        using HostRun host = new HostRun();
-        string start = "join Bob; click btn_start_game; wait 1; ";
-        string output = host.Run(Lobby2 + start + "pause; wait 5; resume; show; pause; wait 11; resume; show; "
-            + "click btn_back; click btn_multiplayer; click btn_1P_mp; wait 0.5; " + start + "server off; show");
-        Assert.StartsWith("Default", HostRun.Screen(output, 1));
-        Assert.Contains("disconnected/disconnect_message", HostRun.Screen(output, 2));
-        Assert.Contains("disconnected/disconnect_message", HostRun.Screen(output, 3));
-    }
-
-    // In this process: the master builds the level with the slots' teams and takes its own colour.
-    public class Rules : InProcess
-    {
-        [Fact]
-        public void TheMasterBuildsTheLevelWithTheSlotTeamsAndGetsItsOwnColour()
+        (OnlineProcess ada, OnlineProcess bob) = Match();
+        OnlineRun.Together(ada, bob, 10, 0.5f);
+        Drag(ada, -4, -1, 0, -3);
+        ada.WaitFor("planet-blue 2");
+        bob.WaitFor("planet-blue 2");
+        Drag(bob, 4, 1, -4, -1);
+        (string a, string b) = OnlineRun.Together(ada, bob, 30);
+        foreach (string screens in new[] { a, b })
         {
-            PhotonServer.Online = true;
-            PhotonNetwork.Disconnect();
-            Engine.LoadScene("Main menu");
-            Engine.RunFrame();
-            try
-            {
-                foreach (string line in (Lobby2 + "click colorPicker; click Green; join Bob; click btn_start_game; wait 1").Split("; "))
-                {
-                    Program.Execute(line);
-                }
-                Assert.Equal("Default", Application.loadedLevelName);
-                // Level2: file team 1 is slot 1 (Ada, green), file team 2 is slot 2 (Bob, blue), two neutral.
-                Assert.Equal("blue green neutral neutral", string.Join(" ", ((Planet[])Object.FindObjectsOfType(typeof(Planet))).Select(p => p.team.teamColor.ToString()).OrderBy(t => t)));
-                Assert.Equal(Teams.TeamColors.green, GameManager.instance.team.teamColor);
-            }
-            finally
-            {
-                PhotonNetwork.Disconnect();
-            }
+            Assert.Contains("projectile-blue", screens);
+            Assert.Contains("projectile-green", screens);
+            Assert.Contains("soldier-death", screens);
         }
+    }
+
+    [Fact]
+    public void DestroyingTheOtherPlayersLastPlanetWinsAndDefeatsIt()
+    {
+        (OnlineProcess ada, OnlineProcess bob) = Match();
+        OnlineRun.Together(ada, bob, 15, 0.5f);
+        Drag(ada, -4, -1, 4, 1);
+        (string won, string _) = OnlineRun.Together(ada, bob, 60, 0.5f, Victory);
+        string gone = "PlayerEvent: label \"The green team has been defeated!\"";
+        Assert.Contains(gone, won);
+        Assert.Contains(gone, bob.WaitFor(Defeat));
+    }
+
+    [Fact]
+    public void APlayerPausedOverTenSecondsIsOutAndTheOtherWins()
+    {
+        (OnlineProcess ada, OnlineProcess bob) = Match();
+        bob.Send("pause; wait 11; resume");
+        bob.WaitFor(Disconnected);
+        Assert.Contains("PlayerEvent: label \"The green team has been defeated!\"", ada.WaitFor(Victory));
+    }
+
+    [Fact]
+    public void WhenTheMastersInputEndsTheOtherBecomesMasterMarksItOutAndWins()
+    {
+        (OnlineProcess ada, OnlineProcess bob) = Match();
+        ada.End();
+        Assert.Contains("PlayerEvent: label \"The blue team has been defeated!\"", bob.WaitFor(Victory));
+    }
+
+    [Fact]
+    public void TheServerStoppedMidMatchShowsTheDisconnectScreenOnBoth()
+    {
+        (OnlineProcess ada, OnlineProcess bob) = Match();
+        server.End();
+        Assert.Contains(Disconnected, ada.WaitFor("scene Main menu"));
+        Assert.Contains(Disconnected, bob.WaitFor("scene Main menu"));
     }
 }

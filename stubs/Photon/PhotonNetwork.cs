@@ -1,23 +1,35 @@
 // Replacement for the Photon PUN client: PhotonNetwork, the static entry point. Offline mode runs rooms
-// locally; online it talks to the in-process server stand-in (PhotonServer). Callbacks are Unity messages
-// sent to every live MonoBehaviour.
+// locally; online it talks to the server stand-in (PhotonServer, its own process) at the PHOTON_SERVER address.
+// What arrives is handled once a frame (PhotonMono) while isMessageQueueRunning is true. Callbacks are Unity
+// messages sent to every live MonoBehaviour.
+using System.Collections.Concurrent;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using ExitGames.Client.Photon;
 using UnityEngine;
 
 public static class PhotonNetwork
 {
-    private const int ConnectFrames = 3;
-
     private static bool offline;
     private static PeerState state = PeerState.PeerCreated;
-    private static int connectFramesLeft;
     private static Room currentRoom;
     private static readonly PhotonPlayer localPlayer = new PhotonPlayer(-1, true, "");
     private static PhotonMono mono;
     private static int nextViewId = 1000;
     private static int roomCount;
-    // Online, the lobby join and each room operation is a round trip to the server: one answer a frame, in order.
-    private static readonly System.Collections.Generic.Queue<System.Action> answers = new System.Collections.Generic.Queue<System.Action>();
+    private const int AnswerTimeout = 2000;
+
+    // The connection to the server: its socket, the connect still under way, and what its reading thread received
+    // (an empty message when the connection ended).
+    private static TcpClient socket;
+    private static Task connectTask;
+    private static bool connectSeen;
+    private static ConcurrentQueue<byte[]> inbox;
+    // The server's answers to the lobby join and the room operations still to come, and the frame of the last ask.
+    private static int answersAwaited;
+    private static int askFrame;
 
     public static bool isMessageQueueRunning = true;
 
@@ -81,7 +93,14 @@ public static class PhotonNetwork
     public static string playerName
     {
         get { return localPlayer.name; }
-        set { localPlayer.name = value; }
+        set
+        {
+            if (value != localPlayer.name)
+            {
+                localPlayer.name = value;
+                Send("name", value);
+            }
+        }
     }
 
     public static PhotonPlayer[] playerList
@@ -104,7 +123,16 @@ public static class PhotonNetwork
         offlineMode = false;
         EnsureMono();
         state = PeerState.Connecting;
-        connectFramesLeft = ConnectFrames;
+        socket = new TcpClient { NoDelay = true };
+        connectSeen = false;
+        try
+        {
+            connectTask = socket.ConnectAsync(PhotonWire.ServerEndPoint());
+        }
+        catch (SocketException e)
+        {
+            connectTask = Task.FromException(e);
+        }
         return true;
     }
 
@@ -125,9 +153,15 @@ public static class PhotonNetwork
         {
             return;
         }
-        bool leftRoom = LeaveServerRoom();
+        // The server counts a closed connection as leaving the room.
+        socket.Close();
+        socket = null;
+        inbox = null;
+        answersAwaited = 0;
         state = PeerState.PeerCreated;
-        answers.Clear();
+        bool leftRoom = currentRoom != null;
+        currentRoom = null;
+        localPlayer.ID = -1;
         if (leftRoom)
         {
             Engine.BroadcastToAll("OnLeftRoom");
@@ -141,13 +175,11 @@ public static class PhotonNetwork
         {
             return false;
         }
-        if (offline)
+        currentRoom = null;
+        if (!offline)
         {
-            currentRoom = null;
-        }
-        else
-        {
-            LeaveServerRoom();
+            Send("leave");
+            localPlayer.ID = -1;
             state = PeerState.JoinedLobby;
         }
         Engine.BroadcastToAll("OnLeftRoom");
@@ -160,19 +192,16 @@ public static class PhotonNetwork
         {
             return false;
         }
-        Answer(delegate
+        RoomOptions options = roomOptions ?? new RoomOptions();
+        if (!offline)
         {
-            roomCount++;
-            RoomOptions options = roomOptions ?? new RoomOptions();
-            Room newRoom = new Room(roomName ?? "Room " + roomCount, options.maxPlayers, options.customRoomProperties);
-            if (!offline)
-            {
-                PhotonServer.rooms.Add(newRoom);
-            }
-            EnterRoom(newRoom);
-            Engine.BroadcastToAll("OnCreatedRoom");
-            Engine.BroadcastToAll("OnJoinedRoom");
-        });
+            Ask("create", roomName, options.maxPlayers, options.customRoomProperties ?? new Hashtable());
+            return true;
+        }
+        roomCount++;
+        EnterOfflineRoom(new Room(roomName ?? "Room " + roomCount, options.maxPlayers, options.customRoomProperties));
+        Engine.BroadcastToAll("OnCreatedRoom");
+        Engine.BroadcastToAll("OnJoinedRoom");
         return true;
     }
 
@@ -182,28 +211,18 @@ public static class PhotonNetwork
         {
             return false;
         }
-        Answer(delegate
+        if (!offline)
         {
-            Room found = null;
-            if (offline)
-            {
-                found = new Room("Offline room", expectedMaxPlayers, expectedCustomRoomProperties);
-            }
-            else
-            {
-                found = PhotonServer.FindRandomRoom(expectedCustomRoomProperties, expectedMaxPlayers);
-                if (found == null)
-                {
-                    Engine.BroadcastToAll("OnPhotonRandomJoinFailed");
-                    return;
-                }
-            }
-            EnterRoom(found);
-            Engine.BroadcastToAll("OnJoinedRoom");
-        });
+            Ask("random", expectedCustomRoomProperties ?? new Hashtable(), (int)expectedMaxPlayers);
+            return true;
+        }
+        EnterOfflineRoom(new Room("Offline room", expectedMaxPlayers, expectedCustomRoomProperties));
+        Engine.BroadcastToAll("OnJoinedRoom");
         return true;
     }
 
+    // The master makes a room object: here with new view IDs, and on every other client in the room (one that
+    // joins later too) the same prefab at the same place with the same view IDs.
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data)
     {
         if (currentRoom == null || !isMasterClient)
@@ -211,6 +230,17 @@ public static class PhotonNetwork
             Debug.LogError("PhotonNetwork: InstantiateSceneObject needs the master client in a room.");
             return null;
         }
+        GameObject go = Spawn(prefabName, position, rotation, null);
+        if (go != null && !offline)
+        {
+            PhotonView[] views = go.GetComponentsInChildren<PhotonView>();
+            Send("inst", prefabName, position, rotation, System.Array.ConvertAll(views, v => v.viewID));
+        }
+        return go;
+    }
+
+    private static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, int[] viewIds)
+    {
         GameObject prefab = Resources.Load(prefabName) as GameObject;
         if (prefab == null)
         {
@@ -218,82 +248,237 @@ public static class PhotonNetwork
             return null;
         }
         GameObject go = (GameObject)Object.Instantiate(prefab, position, rotation);
-        foreach (PhotonView view in go.GetComponentsInChildren<PhotonView>())
+        PhotonView[] views = go.GetComponentsInChildren<PhotonView>();
+        for (int i = 0; i < views.Length; i++)
         {
-            while (PhotonView.Find(nextViewId) != null)
+            while (viewIds == null && PhotonView.Find(nextViewId) != null)
             {
                 nextViewId++;
             }
-            view.ownerId = 0;
-            view.viewID = nextViewId++;
+            views[i].ownerId = 0;
+            views[i].viewID = viewIds != null && i < viewIds.Length ? viewIds[i] : nextViewId++;
         }
         return go;
     }
 
-    // Called by PhotonMono once a frame: gives the next answer of the server, or finishes a pending connection.
+    // An RPC for other clients goes to the server, which passes it on as the target says (-1: to targetPlayer).
+    internal static void SendRpc(int viewId, string methodName, int target, int targetPlayer, object[] args)
+    {
+        if (currentRoom == null)
+        {
+            Debug.Log("PhotonNetwork: RPC " + methodName + " can only be sent in a room.");
+            return;
+        }
+        Send("rpc", viewId, methodName, target, targetPlayer, args);
+    }
+
+    // A player of the current room by ID (arriving messages name players by their IDs).
+    internal static PhotonPlayer PlayerWithId(int id)
+    {
+        if (id == localPlayer.ID)
+        {
+            return localPlayer;
+        }
+        PhotonPlayer found = currentRoom == null ? null : currentRoom.players.Find(p => p.ID == id);
+        return found ?? new PhotonPlayer(id, false, "");
+    }
+
+    // The room's open or visible flag changed here: the server keeps it (and tells the room).
+    internal static void RoomFlagsChanged(Room changed)
+    {
+        if (changed == currentRoom && !offline)
+        {
+            Send("flags", changed.open, changed.visible);
+        }
+    }
+
+    // Called by PhotonMono once a frame: finishes a pending connection, then handles what arrived, in order,
+    // while the message queue runs.
     internal static void Tick()
     {
-        if (answers.Count > 0)
+        if (state == PeerState.Connecting)
         {
-            answers.Dequeue()();
+            // The answer to a connect comes with a later frame than the one that asked.
+            if (!connectSeen || !SpinWait.SpinUntil(() => connectTask.IsCompleted, AnswerTimeout))
+            {
+                connectSeen = true;
+                return;
+            }
+            if (!socket.Connected)
+            {
+                socket.Close();
+                socket = null;
+                state = PeerState.PeerCreated;
+                Engine.BroadcastToAll("OnFailedToConnectToPhoton");
+                return;
+            }
+            StartReading();
+            state = PeerState.ConnectedToMaster;
+            Send("name", localPlayer.name);
+            Ask("lobby");
+            Engine.BroadcastToAll("OnConnectedToPhoton");
             return;
         }
-        if (state != PeerState.Connecting || --connectFramesLeft > 0)
+        ConcurrentQueue<byte[]> queue = inbox;
+        byte[] body;
+        while (isMessageQueueRunning && queue == inbox && queue != null)
         {
-            return;
+            if (!queue.TryDequeue(out body))
+            {
+                // An answer asked for in an earlier frame is waited for (the host runs frames faster than real time).
+                if (answersAwaited == 0 || Time.frameCount <= askFrame || !SpinWait.SpinUntil(() => !queue.IsEmpty, AnswerTimeout))
+                {
+                    break;
+                }
+                continue;
+            }
+            if (body.Length == 0)
+            {
+                Engine.BroadcastToAll("OnConnectionFail");
+                Disconnect();
+                return;
+            }
+            Handle(PhotonWire.Decode(body));
         }
-        if (!PhotonServer.Online)
+    }
+
+    private static void StartReading()
+    {
+        ConcurrentQueue<byte[]> queue = new ConcurrentQueue<byte[]>();
+        inbox = queue;
+        Stream stream = socket.GetStream();
+        new Thread(() =>
         {
-            state = PeerState.PeerCreated;
-            Engine.BroadcastToAll("OnFailedToConnectToPhoton");
-            return;
+            try
+            {
+                byte[] body;
+                while ((body = PhotonWire.Receive(stream)) != null)
+                {
+                    queue.Enqueue(body);
+                }
+            }
+            catch (IOException)
+            {
+            }
+            catch (System.ObjectDisposedException)
+            {
+            }
+            queue.Enqueue(new byte[0]);
+        }) { IsBackground = true }.Start();
+    }
+
+    // One message from the server (PhotonServer.Handle says what each is).
+    private static void Handle(object[] m)
+    {
+        string kind = (string)m[0];
+        if (kind == "lobby" || kind == "randomfailed" || kind == "joined")
+        {
+            answersAwaited--;
         }
-        state = PeerState.ConnectedToMaster;
-        Engine.BroadcastToAll("OnConnectedToPhoton");
-        answers.Enqueue(delegate
+        if (kind == "lobby")
         {
             if (state == PeerState.ConnectedToMaster)
             {
                 state = PeerState.JoinedLobby;
                 Engine.BroadcastToAll("OnJoinedLobby");
             }
-        });
-    }
-
-    // Offline a room operation is answered at once; online the answer comes with a later frame.
-    private static void Answer(System.Action answer)
-    {
-        if (offline)
-        {
-            answer();
+            return;
         }
-        else
+        if (kind == "randomfailed")
         {
-            answers.Enqueue(answer);
+            Engine.BroadcastToAll("OnPhotonRandomJoinFailed");
+            return;
+        }
+        if (kind == "joined")
+        {
+            Room joined = new Room((string)m[1], (int)m[2], (Hashtable)m[5]);
+            joined.isOpen = (bool)m[3];
+            joined.isVisible = (bool)m[4];
+            int[] ids = (int[])m[6];
+            object[] names = (object[])m[7];
+            localPlayer.ID = (int)m[9];
+            for (int i = 0; i < ids.Length; i++)
+            {
+                joined.players.Add(ids[i] == localPlayer.ID ? localPlayer : new PhotonPlayer(ids[i], false, (string)names[i]));
+            }
+            joined.masterId = (int)m[8];
+            currentRoom = joined;
+            state = PeerState.Joined;
+            if ((bool)m[10])
+            {
+                Engine.BroadcastToAll("OnCreatedRoom");
+            }
+            Engine.BroadcastToAll("OnJoinedRoom");
+            return;
+        }
+        // The rest is news of the current room; what is still on its way from a room this client left is dropped.
+        if (currentRoom == null)
+        {
+            return;
+        }
+        switch (kind)
+        {
+            case "entered":
+                PhotonPlayer entered = new PhotonPlayer((int)m[1], false, (string)m[2]);
+                currentRoom.players.Add(entered);
+                Engine.BroadcastToAll("OnPhotonPlayerConnected", entered);
+                break;
+            case "left":
+                PhotonPlayer left = PlayerWithId((int)m[1]);
+                currentRoom.players.Remove(left);
+                if (currentRoom.masterId != (int)m[2])
+                {
+                    currentRoom.masterId = (int)m[2];
+                    Engine.BroadcastToAll("OnMasterClientSwitched", PlayerWithId(currentRoom.masterId));
+                }
+                Engine.BroadcastToAll("OnPhotonPlayerDisconnected", left);
+                break;
+            case "name":
+                PlayerWithId((int)m[1]).name = (string)m[2];
+                break;
+            case "flags":
+                currentRoom.isOpen = (bool)m[1];
+                currentRoom.isVisible = (bool)m[2];
+                break;
+            case "rpc":
+                PhotonView view = PhotonView.Find((int)m[2]);
+                if (view == null)
+                {
+                    Debug.LogError("PhotonNetwork: RPC " + m[3] + " for view " + m[2] + ", which does not exist here.");
+                    return;
+                }
+                view.RunRpc((string)m[3], (object[])m[4], PlayerWithId((int)m[1]));
+                break;
+            case "inst":
+                Spawn((string)m[2], (Vector3)m[3], (Quaternion)m[4], (int[])m[5]);
+                break;
         }
     }
 
-    // The server stand-in went off: an open connection is lost.
-    internal static void ConnectionLost()
+    private static void Ask(params object[] message)
     {
-        if (!offline && connected)
+        Send(message);
+        answersAwaited++;
+        askFrame = Time.frameCount;
+    }
+
+    // To the server, when connected; a broken connection is reported by the reading thread.
+    private static void Send(params object[] message)
+    {
+        if (offline || socket == null || inbox == null)
         {
-            Engine.BroadcastToAll("OnConnectionFail");
-            Disconnect();
+            return;
         }
-    }
-
-    // A remote player joined or left the current room (PhotonServer).
-    internal static void RemotePlayerJoined(PhotonPlayer remote)
-    {
-        currentRoom.players.Add(remote);
-        Engine.BroadcastToAll("OnPhotonPlayerConnected", remote);
-    }
-
-    internal static void RemotePlayerLeft(PhotonPlayer remote)
-    {
-        currentRoom.players.Remove(remote);
-        Engine.BroadcastToAll("OnPhotonPlayerDisconnected", remote);
+        try
+        {
+            PhotonWire.Send(socket.GetStream(), message);
+        }
+        catch (IOException)
+        {
+        }
+        catch (System.InvalidOperationException)
+        {
+        }
     }
 
     private static bool CanEnterRoom(string operation)
@@ -311,32 +496,12 @@ public static class PhotonNetwork
         return true;
     }
 
-    private static void EnterRoom(Room newRoom)
+    private static void EnterOfflineRoom(Room newRoom)
     {
-        localPlayer.ID = offline ? 1 : newRoom.nextPlayerId++;
+        localPlayer.ID = 1;
         newRoom.players.Add(localPlayer);
-        if (newRoom.masterId < 1)
-        {
-            newRoom.masterId = localPlayer.ID;
-        }
+        newRoom.masterId = localPlayer.ID;
         currentRoom = newRoom;
-        if (!offline)
-        {
-            state = PeerState.Joined;
-        }
-    }
-
-    // Leaves the online room (the server closes it: remote players run no code). True if there was one.
-    private static bool LeaveServerRoom()
-    {
-        if (currentRoom == null)
-        {
-            return false;
-        }
-        PhotonServer.rooms.Remove(currentRoom);
-        currentRoom = null;
-        localPlayer.ID = -1;
-        return true;
     }
 
     private static void EnsureMono()
@@ -350,7 +515,7 @@ public static class PhotonNetwork
     }
 }
 
-// The hidden object whose Update drives PhotonNetwork (pending connections).
+// The hidden object whose Update drives PhotonNetwork (the connection and what arrives).
 internal class PhotonMono : MonoBehaviour
 {
     private void Update()

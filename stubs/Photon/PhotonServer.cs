@@ -1,95 +1,297 @@
-// Stand-in for the Photon server: in-process, no network. It holds the open rooms, accepts or refuses
-// connections, and lets the host have remote players join or leave the local player's room. Remote
-// players run no code: RPCs meant for them are only kept in a list.
+// Stand-in for the Photon server: its own process on this machine (`dotnet run --project host -- PhotonServer`),
+// listening at the PHOTON_SERVER address until its standard input ends. It keeps the connected clients and the
+// rooms (players in join order with a per-room ID from 1, the master: the earliest remaining player, the
+// properties, the buffered events in order) and relays what the clients send; it makes up no client's answer.
+using System;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 
 public static class PhotonServer
 {
-    private static bool online = true;
-
-    internal static readonly List<Room> rooms = new List<Room>();
-
-    // "Server on/off": off refuses ConnectUsingSettings and drops an open connection.
-    public static bool Online
+    private class Client
     {
-        get { return online; }
-        set
+        public TcpClient tcp;
+        public Stream stream;
+        public string name = "";
+        public int id;
+        public ServerRoom room;
+    }
+
+    private class ServerRoom
+    {
+        public string name;
+        public int maxPlayers;
+        public bool open = true;
+        public bool visible = true;
+        public Hashtable properties;
+        public int nextPlayerId = 1;
+        public readonly List<Client> players = new List<Client>();
+        public readonly List<object[]> buffered = new List<object[]>();
+    }
+
+    // Every message is handled under this lock, so each client gets the room's news in one order.
+    private static readonly object gate = new object();
+    private static readonly List<Client> clients = new List<Client>();
+    private static readonly List<ServerRoom> rooms = new List<ServerRoom>();
+    private static int roomCount;
+
+    public static int Run()
+    {
+        IPEndPoint endPoint = PhotonWire.ServerEndPoint();
+        TcpListener listener = new TcpListener(endPoint);
+        try
         {
-            online = value;
-            if (!value)
+            listener.Start();
+        }
+        catch (SocketException e)
+        {
+            Console.WriteLine("Photon server stand-in: can't listen on " + endPoint + ": " + e.Message);
+            return 1;
+        }
+        Console.WriteLine("Photon server stand-in listening on " + endPoint);
+        new Thread(() => Accept(listener)) { IsBackground = true }.Start();
+        while (Console.ReadLine() != null)
+        {
+        }
+        listener.Stop();
+        lock (gate)
+        {
+            foreach (Client client in clients)
             {
-                PhotonNetwork.ConnectionLost();
+                client.tcp.Close();
             }
         }
+        return 0;
     }
 
-    // A remote player joins the local player's current (online) room.
-    public static void Join(string playerName)
+    private static void Accept(TcpListener listener)
     {
-        Room room = PhotonNetwork.room;
-        if (room == null || PhotonNetwork.offlineMode)
+        while (true)
         {
-            Debug.Log("Photon server: " + playerName + " can't join, no online room.");
-            return;
-        }
-        if (!room.open || (room.maxPlayers > 0 && room.playerCount >= room.maxPlayers))
-        {
-            Debug.Log("Photon server: " + playerName + " can't join, the room is closed or full.");
-            return;
-        }
-        PhotonNetwork.RemotePlayerJoined(new PhotonPlayer(room.nextPlayerId++, false, playerName));
-    }
-
-    // That remote player leaves the room.
-    public static void Leave(string playerName)
-    {
-        Room room = PhotonNetwork.room;
-        if (room != null)
-        {
-            foreach (PhotonPlayer p in room.players)
+            TcpClient tcp;
+            try
             {
-                if (!p.isLocal && p.name == playerName)
+                tcp = listener.AcceptTcpClient();
+            }
+            catch (SocketException)
+            {
+                return;
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
+            tcp.NoDelay = true;
+            Client client = new Client { tcp = tcp, stream = tcp.GetStream() };
+            lock (gate)
+            {
+                clients.Add(client);
+            }
+            new Thread(() => Serve(client)) { IsBackground = true }.Start();
+        }
+    }
+
+    // Reads the client's messages until its connection closes, which counts as leaving its room.
+    private static void Serve(Client client)
+    {
+        try
+        {
+            byte[] body;
+            while ((body = PhotonWire.Receive(client.stream)) != null)
+            {
+                object[] message = PhotonWire.Decode(body);
+                lock (gate)
                 {
-                    PhotonNetwork.RemotePlayerLeft(p);
-                    return;
+                    Handle(client, message);
                 }
             }
         }
-        Debug.Log("Photon server: no remote player " + playerName + " in the room.");
+        catch (IOException)
+        {
+        }
+        catch (ObjectDisposedException)
+        {
+        }
+        lock (gate)
+        {
+            Leave(client);
+            clients.Remove(client);
+            client.tcp.Close();
+        }
+    }
+
+    private static void Handle(Client client, object[] m)
+    {
+        ServerRoom room = client.room;
+        switch ((string)m[0])
+        {
+            case "name":
+                client.name = (string)m[1];
+                if (room != null)
+                {
+                    SendOthers(room, client, "name", client.id, client.name);
+                }
+                break;
+            case "lobby":
+                Send(client, "lobby");
+                break;
+            case "create":
+                Leave(client);
+                room = new ServerRoom { name = (string)m[1] ?? "Room " + ++roomCount, maxPlayers = (int)m[2], properties = (Hashtable)m[3] };
+                rooms.Add(room);
+                Enter(client, room, true);
+                break;
+            case "random":
+                Leave(client);
+                room = rooms.Find(r => Fits(r, (Hashtable)m[1], (int)m[2]));
+                if (room == null)
+                {
+                    Send(client, "randomfailed");
+                }
+                else
+                {
+                    Enter(client, room, false);
+                }
+                break;
+            case "leave":
+                Leave(client);
+                break;
+            case "flags":
+                if (room != null)
+                {
+                    room.open = (bool)m[1];
+                    room.visible = (bool)m[2];
+                    SendOthers(room, client, "flags", room.open, room.visible);
+                }
+                break;
+            case "rpc":
+                if (room != null)
+                {
+                    Relay(client, room, (int)m[3], (int)m[4], new object[] { "rpc", client.id, m[1], m[2], m[5] });
+                }
+                break;
+            case "inst":
+                if (room != null)
+                {
+                    Relay(client, room, (int)PhotonTargets.OthersBuffered, 0, new object[] { "inst", client.id, m[1], m[2], m[3], m[4] });
+                }
+                break;
+        }
     }
 
     // An open, visible room of that size, not full, whose properties hold the expected ones.
-    internal static Room FindRandomRoom(Hashtable expected, int maxPlayers)
+    private static bool Fits(ServerRoom room, Hashtable expected, int maxPlayers)
     {
-        foreach (Room room in rooms)
+        bool fits = room.open && room.visible
+            && (maxPlayers == 0 || room.maxPlayers == maxPlayers)
+            && (room.maxPlayers == 0 || room.players.Count < room.maxPlayers);
+        if (expected != null)
         {
-            bool fits = room.open && room.visible
-                && (maxPlayers == 0 || room.maxPlayers == maxPlayers)
-                && (room.maxPlayers == 0 || room.playerCount < room.maxPlayers);
-            if (fits && expected != null)
+            foreach (DictionaryEntry entry in expected)
             {
-                foreach (DictionaryEntry entry in expected)
-                {
-                    fits = fits && Equals(room.customProperties[entry.Key], entry.Value);
-                }
-            }
-            if (fits)
-            {
-                return room;
+                fits = fits && room.properties != null && Equals(room.properties[entry.Key], entry.Value);
             }
         }
-        return null;
+        return fits;
     }
 
-    // An RPC for other clients reached the server; nobody there runs it.
-    internal static void Receive(string methodName, object target)
+    // The player gets the room's state, then its buffered events in order; the others hear that it joined.
+    private static void Enter(Client client, ServerRoom room, bool created)
     {
-        Room room = PhotonNetwork.room;
-        if (room != null && !PhotonNetwork.offlineMode)
+        client.id = room.nextPlayerId++;
+        client.room = room;
+        room.players.Add(client);
+        int[] ids = room.players.ConvertAll(p => p.id).ToArray();
+        object[] names = room.players.ConvertAll(p => (object)p.name).ToArray();
+        Send(client, "joined", room.name, room.maxPlayers, room.open, room.visible, room.properties, ids, names,
+            room.players[0].id, client.id, created);
+        foreach (object[] buffered in room.buffered)
         {
-            room.forwardedRpcs.Add(methodName + " -> " + target);
+            Send(client, buffered);
+        }
+        SendOthers(room, client, "entered", client.id, client.name);
+    }
+
+    // The others hear who left and who the master is now; an empty room goes.
+    private static void Leave(Client client)
+    {
+        ServerRoom room = client.room;
+        if (room == null)
+        {
+            return;
+        }
+        room.players.Remove(client);
+        client.room = null;
+        if (room.players.Count == 0)
+        {
+            rooms.Remove(room);
+            return;
+        }
+        SendOthers(room, client, "left", client.id, room.players[0].id);
+    }
+
+    // Sends an event to the players that the target names (a player ID when target is -1), keeping it for
+    // later joiners when buffered.
+    private static void Relay(Client sender, ServerRoom room, int target, int targetPlayer, object[] message)
+    {
+        PhotonTargets targets = (PhotonTargets)target;
+        if (targets == PhotonTargets.AllBuffered || targets == PhotonTargets.OthersBuffered || targets == PhotonTargets.AllBufferedViaServer)
+        {
+            room.buffered.Add(message);
+        }
+        foreach (Client player in room.players)
+        {
+            bool to;
+            switch (target < 0 ? (PhotonTargets?)null : targets)
+            {
+                case null:
+                    to = player.id == targetPlayer;
+                    break;
+                case PhotonTargets.MasterClient:
+                    to = player == room.players[0];
+                    break;
+                case PhotonTargets.AllViaServer:
+                case PhotonTargets.AllBufferedViaServer:
+                    to = true;
+                    break;
+                default:
+                    to = player != sender;
+                    break;
+            }
+            if (to)
+            {
+                Send(player, message);
+            }
+        }
+    }
+
+    private static void SendOthers(ServerRoom room, Client sender, params object[] message)
+    {
+        foreach (Client player in room.players)
+        {
+            if (player != sender)
+            {
+                Send(player, message);
+            }
+        }
+    }
+
+    // A broken connection is noticed and cleaned up by its own reading thread.
+    private static void Send(Client client, params object[] message)
+    {
+        try
+        {
+            PhotonWire.Send(client.stream, message);
+        }
+        catch (IOException)
+        {
+        }
+        catch (ObjectDisposedException)
+        {
         }
     }
 }

@@ -25,9 +25,9 @@ public class PhotonPlayer
 public class Room
 {
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
-    internal readonly List<string> forwardedRpcs = new List<string>();
     internal int masterId;
-    internal int nextPlayerId = 1;
+    internal bool isOpen = true;
+    internal bool isVisible = true;
 
     internal Room(string name, int maxPlayers, ExitGames.Client.Photon.Hashtable customProperties)
     {
@@ -45,9 +45,20 @@ public class Room
 
     public string name { get; private set; }
     public int maxPlayers { get; set; }
-    public bool open { get; set; } = true;
-    public bool visible { get; set; } = true;
     public ExitGames.Client.Photon.Hashtable customProperties { get; private set; }
+
+    // A change goes to the server, which keeps it for matchmaking.
+    public bool open
+    {
+        get { return isOpen; }
+        set { isOpen = value; PhotonNetwork.RoomFlagsChanged(this); }
+    }
+
+    public bool visible
+    {
+        get { return isVisible; }
+        set { isVisible = value; PhotonNetwork.RoomFlagsChanged(this); }
+    }
 
     public int playerCount
     {

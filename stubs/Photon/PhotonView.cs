@@ -1,6 +1,6 @@
 // Replacement for the Photon PUN client: PhotonView (view IDs, ownership, RPCs), RPC targets and message
 // info, GameObject.GetPhotonView() and Photon.MonoBehaviour. An RPC whose targets include this client runs
-// at once; the part meant for other clients goes to the server stand-in, where no code runs.
+// at once; the part meant for other clients goes to the server stand-in, which passes it on.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -94,37 +94,40 @@ public class PhotonView : UnityEngine.MonoBehaviour
         }
     }
 
+    // All and …Buffered run here at once, MasterClient here when this client is the master; the server passes
+    // the RPC on to the others, and a …ViaServer one back to this client too, in order with everyone.
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        bool runHere = target == PhotonTargets.All || target == PhotonTargets.AllBuffered
-            || target == PhotonTargets.AllViaServer || target == PhotonTargets.AllBufferedViaServer
-            || (target == PhotonTargets.MasterClient && PhotonNetwork.isMasterClient);
-        if (runHere)
+        object[] args = parameters ?? new object[0];
+        bool viaServer = target == PhotonTargets.AllViaServer || target == PhotonTargets.AllBufferedViaServer;
+        bool masterHere = target == PhotonTargets.MasterClient && PhotonNetwork.isMasterClient;
+        if (!PhotonNetwork.offlineMode && !masterHere)
         {
-            RunRpc(methodName, parameters ?? new object[0]);
+            PhotonNetwork.SendRpc(id, methodName, (int)target, 0, args);
         }
-        else
+        if (target == PhotonTargets.All || target == PhotonTargets.AllBuffered || masterHere || (viaServer && PhotonNetwork.offlineMode))
         {
-            PhotonServer.Receive(methodName, target);
+            RunRpc(methodName, args, PhotonNetwork.player);
         }
     }
 
     public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
     {
+        object[] args = parameters ?? new object[0];
         if (targetPlayer != null && targetPlayer.ID == PhotonNetwork.player.ID)
         {
-            RunRpc(methodName, parameters ?? new object[0]);
+            RunRpc(methodName, args, PhotonNetwork.player);
         }
-        else
+        else if (targetPlayer != null && !PhotonNetwork.offlineMode)
         {
-            PhotonServer.Receive(methodName, targetPlayer);
+            PhotonNetwork.SendRpc(id, methodName, -1, targetPlayer.ID, args);
         }
     }
 
-    // Runs the [RPC] methods of that name on every MonoBehaviour of this object, sent by the local player.
-    private void RunRpc(string methodName, object[] args)
+    // Runs the [RPC] methods of that name on every MonoBehaviour of this object, as sent by that player.
+    internal void RunRpc(string methodName, object[] args, PhotonPlayer sender)
     {
-        PhotonMessageInfo info = new PhotonMessageInfo(PhotonNetwork.player, Time.realtimeSinceStartup, this);
+        PhotonMessageInfo info = new PhotonMessageInfo(sender, Time.realtimeSinceStartup, this);
         bool found = false;
         foreach (UnityEngine.MonoBehaviour behaviour in GetComponents<UnityEngine.MonoBehaviour>())
         {
