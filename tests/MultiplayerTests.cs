@@ -81,8 +81,10 @@ public class MultiplayerTests : System.IDisposable
     public void TheFirstPlayerCreatesARoomTheNextJoinsItAndAnotherSizeGetsARoomOfItsOwn()
     {
         run.Server();
-        OnlineProcess ada = Lobby("Ada");
-        string alone = ada.Show();
+        OnlineProcess ada = run.Host();
+        ada.Send("type name_input Ada; click btn_multiplayer; click btn_1P_mp");
+        Assert.Contains("connect/connect_info: label \"Looking for game\"", ada.Step(0.04f));
+        string alone = ada.WaitFor(Status);
         Assert.Contains(Status + "Waiting for 1 player\"", alone);
         Assert.Contains("lobby/slot1/playerName: label \"Ada\"", alone);
         Assert.Contains("lobby/slot1/colorPicker: sprite color-blue-highlight", alone);
