@@ -283,12 +283,12 @@ public static class PhotonNetwork
         return found ?? new PhotonPlayer(id, false, "");
     }
 
-    // The room's open or visible flag changed here: the server keeps it (and tells the room).
-    internal static void RoomFlagsChanged(Room changed)
+    // The room was opened or closed here: the server keeps it for matchmaking.
+    internal static void RoomOpenChanged(Room changed)
     {
         if (changed == currentRoom && !offline)
         {
-            Send("flags", changed.open, changed.visible);
+            Send("open", changed.open);
         }
     }
 
@@ -391,20 +391,18 @@ public static class PhotonNetwork
         }
         if (kind == "joined")
         {
-            Room joined = new Room((string)m[1], (int)m[2], (Hashtable)m[5]);
-            joined.isOpen = (bool)m[3];
-            joined.isVisible = (bool)m[4];
-            int[] ids = (int[])m[6];
-            object[] names = (object[])m[7];
-            localPlayer.ID = (int)m[9];
+            Room joined = new Room((string)m[1], (int)m[2], (Hashtable)m[3]);
+            int[] ids = (int[])m[4];
+            object[] names = (object[])m[5];
+            localPlayer.ID = (int)m[7];
             for (int i = 0; i < ids.Length; i++)
             {
                 joined.players.Add(ids[i] == localPlayer.ID ? localPlayer : new PhotonPlayer(ids[i], false, (string)names[i]));
             }
-            joined.masterId = (int)m[8];
+            joined.masterId = (int)m[6];
             currentRoom = joined;
             state = PeerState.Joined;
-            if ((bool)m[10])
+            if ((bool)m[8])
             {
                 Engine.BroadcastToAll("OnCreatedRoom");
             }
@@ -432,13 +430,6 @@ public static class PhotonNetwork
                     Engine.BroadcastToAll("OnMasterClientSwitched", PlayerWithId(currentRoom.masterId));
                 }
                 Engine.BroadcastToAll("OnPhotonPlayerDisconnected", left);
-                break;
-            case "name":
-                PlayerWithId((int)m[1]).name = (string)m[2];
-                break;
-            case "flags":
-                currentRoom.isOpen = (bool)m[1];
-                currentRoom.isVisible = (bool)m[2];
                 break;
             case "rpc":
                 PhotonView view = PhotonView.Find((int)m[2]);

@@ -26,7 +26,6 @@ public static class PhotonServer
         public string name;
         public int maxPlayers;
         public bool open = true;
-        public bool visible = true;
         public Hashtable properties;
         public int nextPlayerId = 1;
         public readonly List<Client> players = new List<Client>();
@@ -131,22 +130,16 @@ public static class PhotonServer
         {
             case "name":
                 client.name = (string)m[1];
-                if (room != null)
-                {
-                    SendOthers(room, client, "name", client.id, client.name);
-                }
                 break;
             case "lobby":
                 Send(client, "lobby");
                 break;
             case "create":
-                Leave(client);
                 room = new ServerRoom { name = (string)m[1] ?? "Room " + ++roomCount, maxPlayers = (int)m[2], properties = (Hashtable)m[3] };
                 rooms.Add(room);
                 Enter(client, room, true);
                 break;
             case "random":
-                Leave(client);
                 room = rooms.Find(r => Fits(r, (Hashtable)m[1], (int)m[2]));
                 if (room == null)
                 {
@@ -160,12 +153,10 @@ public static class PhotonServer
             case "leave":
                 Leave(client);
                 break;
-            case "flags":
+            case "open":
                 if (room != null)
                 {
                     room.open = (bool)m[1];
-                    room.visible = (bool)m[2];
-                    SendOthers(room, client, "flags", room.open, room.visible);
                 }
                 break;
             case "rpc":
@@ -183,10 +174,10 @@ public static class PhotonServer
         }
     }
 
-    // An open, visible room of that size, not full, whose properties hold the expected ones.
+    // An open room of that size, not full, whose properties hold the expected ones.
     private static bool Fits(ServerRoom room, Hashtable expected, int maxPlayers)
     {
-        bool fits = room.open && room.visible
+        bool fits = room.open
             && (maxPlayers == 0 || room.maxPlayers == maxPlayers)
             && (room.maxPlayers == 0 || room.players.Count < room.maxPlayers);
         if (expected != null)
@@ -207,8 +198,7 @@ public static class PhotonServer
         room.players.Add(client);
         int[] ids = room.players.ConvertAll(p => p.id).ToArray();
         object[] names = room.players.ConvertAll(p => (object)p.name).ToArray();
-        Send(client, "joined", room.name, room.maxPlayers, room.open, room.visible, room.properties, ids, names,
-            room.players[0].id, client.id, created);
+        Send(client, "joined", room.name, room.maxPlayers, room.properties, ids, names, room.players[0].id, client.id, created);
         foreach (object[] buffered in room.buffered)
         {
             Send(client, buffered);

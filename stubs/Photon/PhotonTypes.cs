@@ -26,8 +26,7 @@ public class Room
 {
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
     internal int masterId;
-    internal bool isOpen = true;
-    internal bool isVisible = true;
+    private bool isOpen = true;
 
     internal Room(string name, int maxPlayers, ExitGames.Client.Photon.Hashtable customProperties)
     {
@@ -51,13 +50,7 @@ public class Room
     public bool open
     {
         get { return isOpen; }
-        set { isOpen = value; PhotonNetwork.RoomFlagsChanged(this); }
-    }
-
-    public bool visible
-    {
-        get { return isVisible; }
-        set { isVisible = value; PhotonNetwork.RoomFlagsChanged(this); }
+        set { isOpen = value; PhotonNetwork.RoomOpenChanged(this); }
     }
 
     public int playerCount

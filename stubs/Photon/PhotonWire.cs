@@ -72,9 +72,7 @@ internal static class PhotonWire
         {
             case null: w.Write('n'); break;
             case int i: w.Write('i'); w.Write(i); break;
-            case byte b: w.Write('i'); w.Write((int)b); break;
             case float f: w.Write('f'); w.Write(f); break;
-            case double d: w.Write('d'); w.Write(d); break;
             case bool b: w.Write('b'); w.Write(b); break;
             case string s: w.Write('s'); w.Write(s); break;
             case Vector2 v: w.Write('2'); w.Write(v.x); w.Write(v.y); break;
@@ -129,7 +127,6 @@ internal static class PhotonWire
             case 'n': return null;
             case 'i': return r.ReadInt32();
             case 'f': return r.ReadSingle();
-            case 'd': return r.ReadDouble();
             case 'b': return r.ReadBoolean();
             case 's': return r.ReadString();
             case '2': return new Vector2(r.ReadSingle(), r.ReadSingle());
