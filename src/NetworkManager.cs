@@ -385,6 +385,10 @@ public class NetworkManager : Photon.MonoBehaviour
 		// pooled soldier in SetSoldierValues.
 		Soldier soldr = GameManager.instance.GetInactiveSoldier();
 		int ID = soldr.soldierID;
+		// A client that became master pools soldiers whose IDs the old master gave out, and such an
+		// ID may be live again, so the next unused ID is taken.
+		while(activeSoldiers.ContainsKey(ID))
+			ID ++;
 		photonView.RPC("SetSoldierValues", PhotonTargets.All, ID, teamNumber, pos, poolPos, poolSize);
 	}
 	
@@ -479,7 +483,7 @@ public class NetworkManager : Photon.MonoBehaviour
 		//if the projectile color is the same as the players color the projectile can be destroyed else it has to be handled by the right client.
 		if(proj.team.teamColor == GameManager.instance.team.teamColor || PhotonNetwork.offlineMode)
 		{
-			photonView.RPC("RequestDestroyProjectileMaster", PhotonTargets.All, projID);
+			photonView.RPC("RequestDestroyProjectileMaster", PhotonTargets.MasterClient, projID);
 		}
 	}
 	
@@ -552,7 +556,7 @@ public class NetworkManager : Photon.MonoBehaviour
 	//requests to destroy an active soldier permanently
 	public void RequestDestroySoldier(Soldier soldierToRemove)
 	{
-		photonView.RPC("RequestDestroySoldierMaster", PhotonTargets.All, soldierToRemove.soldierID);
+		photonView.RPC("RequestDestroySoldierMaster", PhotonTargets.MasterClient, soldierToRemove.soldierID);
 	}
 	
 	//gets all required delete requests from other clients

@@ -198,6 +198,23 @@ public class MultiplayerTests : System.IDisposable
     }
 
     [Fact]
+    public void WhenTheMasterLeavesAfterLongFightingTheOtherKeepsItsSoldiersAndSpawnsOn()
+    {
+        (OnlineProcess ada, OnlineProcess bob) = Match();
+        // Waves meeting in the middle, until more soldiers have died and spawned than the pool of 200 holds.
+        for (int wave = 0; wave < 8; wave++)
+        {
+            Drag(ada, -4, -1, 0, 0);
+            Drag(bob, 4, 1, 0, 0);
+            OnlineRun.Together(ada, bob, 12, 0.5f);
+        }
+        int before = Count("soldier-green (\\d+)", bob.Show());
+        ada.End();
+        bob.WaitFor("PlayerEvent: label \"The blue team has been defeated!\"");
+        Assert.InRange(Count("soldier-green (\\d+)", bob.Step(10)), before, 100);
+    }
+
+    [Fact]
     public void TheServerStoppedMidMatchShowsTheDisconnectScreenOnBoth()
     {
         (OnlineProcess ada, OnlineProcess bob) = Match();
