@@ -201,6 +201,7 @@ public class Soldier : Photon.MonoBehaviour {
         destination = targetPos;
         moveToPlanet = false;
         isHovering = false;
+        hoverPos = Vector3.zero;
         switch (_order) {
             case orders.goToPos:
                 // Later wander points are picked around the new anchor.

@@ -93,6 +93,18 @@ public class MatchRuleTests : InProcess
     }
 
     [Fact]
+    public void ASoldierSentOnFromWhereItHoveredHoversAtItsNewDestination()
+    {
+        StartMatch();
+        Soldier soldier = SoldierOf(Teams.TeamColors.blue);
+        Engine.Run(8f);
+        NetworkManager.instance.SendSoldierInBulk((int)Soldier.orders.goToPos, new[] { soldier.soldierID }, new Vector3(-4, -3, 0));
+        Vector3 destination = soldier.destination;
+        Engine.Run(30f);
+        Assert.InRange(Vector3.Distance(soldier.transform.position, destination), 0f, 0.2f);
+    }
+
+    [Fact]
     public void UnitMasksGiveTheOwnLayerOrTheOtherTeamsLayers()
     {
         Assert.Equal(9, Utilities.GetUnitMask(Teams.TeamColors.blue).value);

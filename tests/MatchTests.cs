@@ -38,7 +38,7 @@ public class MatchTests
     public void OwnSoldiersUpgradeTheirPlanetWhichThenSpawnsFasterUpToTheCap()
     {
         using HostRun host = new HostRun();
-        string output = host.Run(QuickGame + "wait 25; show; " + Drag(-4, -1, -4, -1) + "wait 3; show; wait 1; show; wait 60; show");
+        string output = host.Run(QuickGame + "wait 25; show; " + Drag(-4, -1, -4, -1) + "wait 3; show; wait 1; show; wait 30; show");
         Assert.Contains("dot-blue 2", HostRun.Screen(output, 1));
         string upgraded = HostRun.Screen(output, 2);
         Assert.Contains("dot-blue 3", upgraded);
