@@ -22,7 +22,8 @@ static class DevScenes
 
     static void BuildPerformance()
     {
-        MainCamera(30);
+        // Over the middle of the spawner's grid: 51 units a row from x 0 to 50, rows from y 0 up.
+        MainCamera(30).transform.position = new Vector3(25, 9.5f, -10);
         Build.Node("ActiveUnits");
         Build.Node("UnitManager").AddComponent<UnitManager>();
         GameObject spawnerObject = Build.Node("Spawner");

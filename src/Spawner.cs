@@ -43,7 +43,7 @@ public class Spawner : MonoBehaviour {
             Vector3 spawnPos = new Vector3(unitX, unitZ, 0);
             unitX++;
             unitCount++;
-            GameObject _new = (GameObject)Instantiate(soldierPrefab, transform.position, Quaternion.identity);
+            GameObject _new = (GameObject)Instantiate(soldierPrefab, spawnPos, Quaternion.identity);
             // The scene needs an object named "ActiveUnits". UnitManager reads that object's
             // children as its unit list.
             _new.transform.parent = GameObject.Find("ActiveUnits").transform;

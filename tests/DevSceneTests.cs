@@ -18,7 +18,7 @@ public class DevSceneTests : InProcess
     }
 
     [Fact]
-    public void PerformanceUnitsWanderNearTheirSpawnPoint()
+    public void PerformanceUnitsWanderNearTheirOwnPointOfTheSpawnGrid()
     {
         Engine.LoadScene("Performance");
         Engine.RunFrame();
@@ -28,7 +28,8 @@ public class DevSceneTests : InProcess
         int moved = 0;
         for (int i = 0; i < units.childCount; i++)
         {
-            float distance = units.GetChild(i).position.magnitude;
+            // 51 a row: the i-th unit spawned at (i % 51, i / 51).
+            float distance = Vector3.Distance(units.GetChild(i).position, new Vector3(i % 51, i / 51, 0));
             Assert.InRange(distance, 0f, 1f);
             moved += distance > 0.05f ? 1 : 0;
         }
