@@ -15,7 +15,7 @@ public static class PlayerColors
 
 	public static Color HighlightBlueColor		= new Color(0.0f, 0.0f, 1.0f, 1.0f); 
 	public static Color HighlightOrangeColor	= new Color(1.0f, 0.5f, 0.0f, 1.0f); 
-	public static Color HighlightGreenColor		= new Color(0.0f, 0.8f, 1.0f, 1.0f); 
+	public static Color HighlightGreenColor		= new Color(0.0f, 0.8f, 0.0f, 1.0f); 
 	public static Color HighlightRedColor		= new Color(1.0f, 0.0f, 0.0f, 1.0f); 
 	public static Color HighlightNeutralColor	= new Color(0.9f, 0.9f, 0.9f, 1.0f);
 	#endregion

@@ -66,6 +66,16 @@ public class ComponentTests : InProcess
     }
 
     [Fact]
+    public void ASelectedGreenSoldierIsTintedGreen()
+    {
+        Soldier soldier = SoldierAt(0, green, 11);
+        soldier.gfx = soldier.gameObject.AddComponent<SpriteRenderer>();
+        soldier.IsSelected();
+        Color color = soldier.gfx.color;
+        Assert.True(color.g > color.r && color.g > color.b, color.ToString());
+    }
+
+    [Fact]
     public void ParticleDepthGivesTheRendererItsOwnMaterialWithTheRenderQueue()
     {
         GameObject go = new GameObject("Particles");
