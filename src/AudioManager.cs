@@ -77,6 +77,7 @@ public class AudioManager : MonoBehaviour
 
 
         source.clip = clip;
+        source.volume = volume;
         source.Play();
     }
 

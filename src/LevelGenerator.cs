@@ -86,6 +86,9 @@ public class LevelGenerator : Photon.MonoBehaviour
 		// number.
 		GameManager.instance.requiredPlayers								= planetContainer.requiredPlayers;
 		
+		// This generator is kept across scenes, so the bounds start again at 0 for each level.
+		clampLeft = clampRight = clampTop = clampBot						= 0;
+		
 		foreach(PlanetData p in planetContainer.Planets)
 		{
 			GameObject newPlanet											= PhotonNetwork.InstantiateSceneObject(planetPrefab.name, new Vector3(p.posX,p.posY,0), Quaternion.identity, 0, null);

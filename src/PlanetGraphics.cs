@@ -134,7 +134,7 @@ public class PlanetGraphics : MonoBehaviour
     {
         // Fill ratios are clamped to 0 to 1 because upgrade can go negative and health can pass
         // its maximum.
-        upgradeBar.transform.localScale = new Vector3(Mathf.Clamp(myPlanet.curUpgrade / myPlanet.maxUpgrade, 0, 1), healthBar.transform.localScale.y, 1);
+        upgradeBar.transform.localScale = new Vector3(Mathf.Clamp(myPlanet.curUpgrade / myPlanet.maxUpgrade, 0, 1), upgradeBar.transform.localScale.y, 1);
         healthBar.transform.localScale = new Vector3(Mathf.Clamp(myPlanet.curHealth / myPlanet.maxHealth, 0, 1), healthBar.transform.localScale.y, 1);
 
         healthBarGfx.sprite = GetTeamColor(teamNumber).Healthbar;

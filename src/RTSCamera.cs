@@ -99,12 +99,11 @@ public class RTSCamera : MonoBehaviour
         {
             timer += Time.deltaTime;
             // Level 0 zooms all the way in so the tutorial has room to ask for a zoom-out; other
-            // levels settle at (max+min)/3, e.g. (12+10)/3 ≈ 7.33, which lies below minZoom until
-            // the first LateUpdate clamp.
+            // levels settle halfway, at (max+min)/2, e.g. (12+10)/2 = 11.
             if (LevelGenerator.instance.currentLevel.levelID == 0)
                 currentZoom = Mathf.Lerp(Camera.main.orthographicSize, minZoom, timer);
             else
-                currentZoom = Mathf.Lerp(Camera.main.orthographicSize, (maxZoom + minZoom) / 3, timer);
+                currentZoom = Mathf.Lerp(Camera.main.orthographicSize, (maxZoom + minZoom) / 2, timer);
 
             transform.position = Vector3.Lerp(transform.position, posToMoveTo, timer);
             Camera.main.orthographicSize = currentZoom;
