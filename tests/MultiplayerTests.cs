@@ -83,8 +83,14 @@ public class MultiplayerTests : System.IDisposable
         run.Server();
         OnlineProcess ada = run.Host();
         ada.Send("type name_input Ada; click btn_multiplayer; click btn_1P_mp");
-        Assert.Contains("connect/connect_info: label \"Looking for game\"", ada.Step(0.04f));
-        string alone = ada.WaitFor(Status);
+        // Frame by frame until its room shows (answers may come a frame late): the search shows before it.
+        string before = "", alone = ada.Step(0.02f);
+        for (int frame = 0; frame < 500 && !alone.Contains(Status); frame++)
+        {
+            before += alone;
+            alone = ada.Step(0.02f);
+        }
+        Assert.Contains("connect/connect_info: label \"Looking for game\"", before);
         Assert.Contains(Status + "Waiting for 1 player\"", alone);
         Assert.Contains("lobby/slot1/playerName: label \"Ada\"", alone);
         Assert.Contains("lobby/slot1/colorPicker: sprite color-blue-highlight", alone);
