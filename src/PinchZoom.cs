@@ -22,12 +22,12 @@ public class PinchZoom : MonoBehaviour {
 			
 			// Positive when the fingers move closer, which increases the orthographic size and
 			// zooms out.
-			var eelta = prevMag - curMag;
+			var delta = prevMag - curMag;
 
 			// Changes within 10 pixels per frame are ignored to filter jitter.
-			if(eelta > 10 || eelta < -10) {
+			if(delta > 10 || delta < -10) {
 				isPinching = true;
-				RTSCamera.instance.currentZoom += eelta * RTSCamera.instance.zoomSpeedTouch * Time.deltaTime;
+				RTSCamera.instance.currentZoom += delta * RTSCamera.instance.zoomSpeedTouch * Time.deltaTime;
 				RTSCamera.instance.currentZoom = Mathf.Clamp(RTSCamera.instance.currentZoom, RTSCamera.instance.minZoom, RTSCamera.instance.maxZoom);
 				Camera.main.orthographicSize = RTSCamera.instance.currentZoom;
 				// The tutorial zoom step completes once zoom passes the midpoint of min and max in
