@@ -28,19 +28,19 @@ public class DisconnectChecker : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Despite its name, focusStatus is the paused flag here: true stores the pause time, and false
-	/// (resume) leaves the room when more than 10 s have passed in an online match without AI.
+	/// A pause stores its time; a resume leaves the room when more than 10 s have passed in an
+	/// online match without AI.
 	/// </summary>
-	void OnApplicationPause(bool focusStatus) {
+	void OnApplicationPause(bool pauseStatus) {
 		if(GameManager.instance == null || NetworkManager.instance == null)
 			return;
 
-		if(!focusStatus && GameManager.instance.AIList.Count == 0  && Application.loadedLevelName == "Default" && !NetworkManager.instance.gameIsOver && Time.realtimeSinceStartup - timeSinceLeft > 10f) {
+		if(!pauseStatus && GameManager.instance.AIList.Count == 0  && Application.loadedLevelName == "Default" && !NetworkManager.instance.gameIsOver && Time.realtimeSinceStartup - timeSinceLeft > 10f) {
 			PhotonNetwork.LeaveRoom();
 			PhotonNetwork.Disconnect();
 		}
 
-		if(focusStatus) {
+		if(pauseStatus) {
 			timeSinceLeft = Time.realtimeSinceStartup;
 		}
 	}
