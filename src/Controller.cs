@@ -82,9 +82,7 @@ public class Controller : MonoBehaviour
 		
 		if(soldierPool.Count > 0)
 		{
-			Soldier returnSoldier			= soldierPool[0];
-			
-			return returnSoldier;
+			return soldierPool[0];
 		}
 		
 		return null;
@@ -146,9 +144,7 @@ public class Controller : MonoBehaviour
 			SpawnPoolOfProjectiles(projectileChunkAmount);
 		}
 		
-		Projectile returnProjectile			= projectilePool[0];
-		
-		return returnProjectile;
+		return projectilePool[0];
 	}
 	
 	public void SetProjectileActive(Projectile proj)

@@ -28,9 +28,7 @@ public class LevelButton : MonoBehaviour
     public void GenerateLevel(TextAsset lvlToGenerate)
     {
         GameObject planetPrefab = (GameObject)Resources.Load("PlanetGUI", typeof(GameObject));
-        var planetData = lvlToGenerate;
-
-        PlanetContainer planetContainer = PlanetContainer.Load(planetData);
+        PlanetContainer planetContainer = PlanetContainer.Load(lvlToGenerate);
 
         float levelSelectWidth = base.GetComponent<UISprite>().width;
         // 100 units are taken off the height, and y positions are shifted up by 25.

@@ -80,14 +80,11 @@ public class LevelManager : MonoBehaviour
             // Entries without a level file get no slot, so slot names can skip numbers.
             if (GameStats.levelsArrayTest[i].levelFile != null)
             {
-                GameObject slotToSpawn = null;
-                slotToSpawn = silverSlot;
-
                 // levelID is set to the array index, which CenterOnLevel then uses to find the
                 // slot by name.
                 GameStats.levelsArrayTest[i].levelID = i;
 
-                GameObject slotChild = NGUITools.AddChild(draggablePanel.gameObject, slotToSpawn);
+                GameObject slotChild = NGUITools.AddChild(draggablePanel.gameObject, silverSlot);
                 slotChild.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
                 slotChild.name = i.ToString();
                 SetLevelData(slotChild, GameStats.levelsArrayTest[i], i);

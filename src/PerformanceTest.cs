@@ -44,9 +44,7 @@ public class PerformanceTest : MonoBehaviour {
 		// Picks a point within 0.5 units of the spawn position on each axis and heads slowly
 		// towards it.
 		Vector3 wanderPos = new Vector3(Random.Range(anchorPos.x - 0.5f, anchorPos.x + 0.5f), Random.Range(anchorPos.y - 0.5f, anchorPos.y + 0.5f), 0f);
-		float temp = Utilities.GetAngleToTarget2(transform.position, wanderPos);
-		
-		GetComponent<Rigidbody2D>().rotation = temp;
+		GetComponent<Rigidbody2D>().rotation = Utilities.GetAngleToTarget2(transform.position, wanderPos);
 		GetComponent<Rigidbody2D>().velocity = transform.right * 0.1f;
 
 		return wanderPos;

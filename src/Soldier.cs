@@ -196,13 +196,12 @@ public class Soldier : Photon.MonoBehaviour {
     /// </summary>
     public void SetNewOrder(int order, Vector3 currentPos, Vector3 targetPos, bool wander, Planet targetPlanet) {
         latestOrder = (orders)order;
-        orders _order = (orders)order;
         this.isWandering = false;
         destination = targetPos;
         moveToPlanet = false;
         isHovering = false;
         hoverPos = Vector3.zero;
-        switch (_order) {
+        switch (latestOrder) {
             case orders.goToPos:
                 // Later wander points are picked around the new anchor.
                 anchorPos = this.destination;
@@ -302,8 +301,7 @@ public class Soldier : Photon.MonoBehaviour {
         // The sound plays and the gun turns on every check, even while cooling down. A projectile
         // is sent only when cooldown ≤ 0.
         AudioManager.instance.PlayOneInstance(fireSound, 0.3f, AudioManager.audioSources["ShootSource"]);
-        Transform ourGun = null;
-        ourGun = gunTop;
+        Transform ourGun = gunTop;
         ourGun.eulerAngles = new Vector3(0, 0, Utilities.GetAngleToTarget2(transform.position, targetPos));
 
         if (cooldown <= 0) {
