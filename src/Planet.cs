@@ -212,7 +212,7 @@ public class Planet : Photon.MonoBehaviour
                         {
                             // A planet whose maxSize is normal can never upgrade, so friendly
                             // soldiers are not consumed there.
-                            if ((int)maxSize > (int)planetSize.normal)
+                            if (maxSize > planetSize.normal)
                             {
                                     NetworkManager.instance.RequestDestroySoldier(s);
                                     curStoredUpgrade += amount;
@@ -249,7 +249,7 @@ public class Planet : Photon.MonoBehaviour
                     {
                         // A planet grown past its start size shrinks one level instead of dying;
                         // downgrade refills health.
-                        if ((int)currentSize > (int)startSize)
+                        if (currentSize > startSize)
                         {
                             
                                 SendDowngradePlanetMessage();
@@ -318,7 +318,7 @@ public class Planet : Photon.MonoBehaviour
             }
 
         }
-        else if (currentSize == planetSize.big && (int)maxSize > 1)
+        else if (currentSize == planetSize.big && maxSize > planetSize.big)
         {
 
             isDoneUpgrading = true; 
@@ -337,13 +337,13 @@ public class Planet : Photon.MonoBehaviour
     /// </summary>
     public void DowngradePlanet()
     {
-        if (currentSize == planetSize.big && (int)startSize < 1)
+        if (currentSize == planetSize.big && startSize < planetSize.big)
         {
             isDoneUpgrading = false; 
             curUpgrade = 0;
             SetPlanetValues(planetSize.normal);
         }
-        else if (currentSize == planetSize.biggest && (int)startSize < 2)
+        else if (currentSize == planetSize.biggest && startSize < planetSize.biggest)
         {
             isDoneUpgrading = false; 
             curUpgrade = 0;
