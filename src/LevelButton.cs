@@ -30,15 +30,15 @@ public class LevelButton : MonoBehaviour
         GameObject planetPrefab = (GameObject)Resources.Load("PlanetGUI", typeof(GameObject));
         PlanetContainer planetContainer = PlanetContainer.Load(lvlToGenerate);
 
-        float levelSelectWidth = base.GetComponent<UISprite>().width;
+        float levelSelectWidth = GetComponent<UISprite>().width;
         // 100 units are taken off the height, and y positions are shifted up by 25.
-        float levelSelectHeight = base.GetComponent<UISprite>().height - 100f;
+        float levelSelectHeight = GetComponent<UISprite>().height - 100f;
         float mostFarPlanetDist = planetContainer.maxDist;
 
         foreach (PlanetData p in planetContainer.Planets)
         {
             //spawn planet
-            GameObject newPlanet = NGUITools.AddChild(base.gameObject, planetPrefab);
+            GameObject newPlanet = NGUITools.AddChild(gameObject, planetPrefab);
 
             newPlanet.GetComponent<UISprite>().depth = 5;
 

@@ -293,7 +293,7 @@ public class Lobby : Photon.MonoBehaviour
         };
 
 
-        PhotonNetwork.CreateRoom((string)null, roomOptions, (TypedLobby)null);
+        PhotonNetwork.CreateRoom(null, roomOptions, null);
     }
 
     //Select a random level

@@ -287,7 +287,7 @@ public class Soldier : Photon.MonoBehaviour {
 
     void CheckInFrontOfMe() {
         // unitMask comes from SetLayers. Only the first hit on another team is fired at.
-        Collider2D[] enemyNearby = Physics2D.OverlapCircleAll(transform.position, 1.0f, (int)unitMask);
+        Collider2D[] enemyNearby = Physics2D.OverlapCircleAll(transform.position, 1.0f, unitMask);
         foreach (Collider2D colli in enemyNearby) {
             // Every collider on unitMask must carry a Soldier component.
             if (team.teamColor != colli.GetComponent<Soldier>().team.teamColor) {

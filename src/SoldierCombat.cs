@@ -11,7 +11,7 @@ public class SoldierCombat : MonoBehaviour {
     /// component.
     /// </summary>
     public Transform GetEnemyInRange() {
-        Collider2D[] enemyNearby = Physics2D.OverlapCircleAll(transform.position, detectionRange, (int)unitMask);
+        Collider2D[] enemyNearby = Physics2D.OverlapCircleAll(transform.position, detectionRange, unitMask);
         foreach (Collider2D colli in enemyNearby) {
             if (colli.GetComponent<Soldier>().team.teamColor != GetComponent<Soldier>().team.teamColor) {
                 return colli.transform;
