@@ -782,9 +782,9 @@ public class NetworkManager : Photon.MonoBehaviour
 		if(PhotonNetwork.isMasterClient)
 		{
 			List<int> activeIDs = new List<int>();
-			foreach(PhotonPlayer players in PhotonNetwork.playerList)
+			foreach(PhotonPlayer roomPlayer in PhotonNetwork.playerList)
 			{
-				activeIDs.Add(players.ID);
+				activeIDs.Add(roomPlayer.ID);
 			}
 			
 			foreach(int playerID in LevelGenerator.instance.playersAndTeamsLinks.Keys)

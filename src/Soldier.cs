@@ -274,9 +274,9 @@ public class Soldier : Photon.MonoBehaviour {
 
     private Vector3 GetNewHoverPos() {
         // Picks a hover point within ±0.1 of destination on each axis.
-        Vector3 newWanderPos = new Vector3(Random.Range(destination.x - 0.1f, destination.x + 0.1f),
+        Vector3 newHoverPos = new Vector3(Random.Range(destination.x - 0.1f, destination.x + 0.1f),
             Random.Range(destination.y - 0.1f, destination.y + 0.1f), 0);
-        return newWanderPos;
+        return newHoverPos;
     }
 
     private Vector3 GetNewWanderPos() {

@@ -43,12 +43,12 @@ public class Spawner : MonoBehaviour {
             Vector3 spawnPos = new Vector3(unitX, unitZ, 0);
             unitX++;
             unitCount++;
-            GameObject _new = (GameObject)Instantiate(soldierPrefab, spawnPos, Quaternion.identity);
+            GameObject newSoldier = (GameObject)Instantiate(soldierPrefab, spawnPos, Quaternion.identity);
             // The scene needs an object named "ActiveUnits". UnitManager reads that object's
             // children as its unit list.
-            _new.transform.parent = GameObject.Find("ActiveUnits").transform;
-            _new.GetComponent<PerformanceTest>().SetPoolSize(poolCount, poolSize);
-            soldiers.Add(_new.GetComponent<PerformanceTest>());
+            newSoldier.transform.parent = GameObject.Find("ActiveUnits").transform;
+            newSoldier.GetComponent<PerformanceTest>().SetPoolSize(poolCount, poolSize);
+            soldiers.Add(newSoldier.GetComponent<PerformanceTest>());
             poolCount++;
         }
     }
